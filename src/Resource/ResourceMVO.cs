@@ -22,7 +22,7 @@ namespace Resource
 			this.onAssetsCall = onCall;
 		}
 
-		public LoaderRequestVo(string strName, AssetBundleLoader.OnLoaderLoaded onCall, object parms)
+		public LoaderRequestVo(string strName, AssetBundleLoader.OnLoaderLoaded onCall, object parms = null)
 		{
 			this.strAssetName = strName;
 			this.parms = parms;

@@ -240,7 +240,7 @@ namespace Resource
                 }
                 listRequest.Add(requestVo);
 
-                if (AssetBundleLoader.LoadState.Empty == loader.loadState)
+                if (AssetBundleLoader.LoadState.None == loader.loadState)
                 {
                     if (m_intCurLoadCount > intLoaderLimit)
                     {
@@ -303,7 +303,7 @@ namespace Resource
                 depLoader.isUnload = depLoader.isUnload ? loader.isUnload : depLoader.isUnload;
                 loader.listDeps.Add(depLoader);
 
-                if (AssetBundleLoader.LoadState.Empty == depLoader.loadState)
+                if (AssetBundleLoader.LoadState.None == depLoader.loadState)
                 {
                     yield return StartCoroutine(depLoader.LoadAsync());
                 }

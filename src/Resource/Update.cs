@@ -16,6 +16,8 @@ public enum UpdateState
 	Updating = 6,		// 更新游戏文件
 	NoFreeSpace = 7,	// 手机剩余空间不足
 	End = 8,			// 结束
+	Start = 9,			// 开始更新文件
+	UpdateFailed = 10,	// 更新失败,重新开始
 }
 
 namespace Resource

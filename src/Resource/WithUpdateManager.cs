@@ -169,7 +169,7 @@ namespace Resource
             whiteListW.Dispose();
 
             /*app版本*/
-            ABWwwLoader streamVesLoader = new ABWwwLoader(this.versionFileName, false);
+            ABWwwLoader streamVesLoader = new ABWwwLoader(versionFileName, false);
             yield return StartCoroutine(streamVesLoader.LoadAsync(null, AssetBundleLoader.LoadType.Stream));
             string strVersion = streamVesLoader.text.Replace("\r\n", string.Empty).Replace("\n", string.Empty);
             streamVesLoader.Unload(true);

@@ -1,0 +1,9 @@
+namespace Soldevio.Core
+{
+    /// <summary>
+    /// A login record, listed by BugUploadProxy.
+    /// </summary>
+    public class LoginData
+    {
+    }
+}

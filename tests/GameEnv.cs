@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Resource;
+using Soldevio.Core;
+using UnityEngine;
+
+/// <summary>
+/// Gives each test a fresh game: an empty scene, its own persistent folder and preferences, the PC
+/// platform, the singletons dropped, and the log collected.
+/// </summary>
+public class GameEnv : IDisposable
+{
+    public readonly string persistentPath;
+    public readonly List<string> log = new List<string>();
+
+    public GameEnv(string platform = "LinuxPlayer")
+    {
+        Engine.Clear();
+        persistentPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("GAME_PLATFORM", platform);
+        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", persistentPath);
+        Environment.SetEnvironmentVariable("GAME_PREFS_FILE", null);
+        Environment.SetEnvironmentVariable("http_proxy", null);
+        ResetStatics();
+        Application.logMessageReceived += OnLog;
+    }
+
+    private void OnLog(string condition, string stackTrace, LogType type)
+    {
+        lock (log) log.Add(type + ": " + condition);
+    }
+
+    public bool Logged(string text)
+    {
+        lock (log) return log.Exists(l => l.Contains(text));
+    }
+
+    /// <summary>
+    /// Drops every singleton of the game's code, as a new process would start without them.
+    /// </summary>
+    private static void ResetStatics()
+    {
+        foreach (Type t in typeof(ApplicationStart).Assembly.GetTypes())
+        {
+            for (Type b = t.BaseType; b != null; b = b.BaseType)
+            {
+                if (b.IsGenericType && b.GetGenericTypeDefinition() == typeof(Singleton<>))
+                {
+                    b.GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                }
+            }
+        }
+        SetStatic(typeof(UpdateManager), "instance", null);
+        Soldevio.SDK.JhSDKInterface.Reset();
+        RecordInterface.Reset();
+        FilterWordProxy.isLoadKeyWord = false;
+        UnityUtils.bQuitApp = false;
+        UpdateParmsData.isFirstEnterGame = false;
+    }
+
+    public static void SetStatic(Type type, string field, object value)
+    {
+        type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).SetValue(null, value);
+    }
+
+    public void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        Engine.Clear();
+        try
+        {
+            Directory.Delete(persistentPath, true);
+        }
+        catch (IOException)
+        {
+        }
+        catch (UnauthorizedAccessException)
+        {
+        }
+        if (File.Exists(persistentPath + ".prefs")) File.Delete(persistentPath + ".prefs");
+    }
+}
