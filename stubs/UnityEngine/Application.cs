@@ -42,6 +42,7 @@ namespace UnityEngine
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
+        /// <summary>Raised for messages logged on the main thread (the one that runs the frames).</summary>
         public static event LogCallback logMessageReceived;
 
         public static int targetFrameRate = 60;
@@ -108,7 +109,7 @@ namespace UnityEngine
         internal static void Report(string condition, string stackTrace, LogType type)
         {
             LogCallback handler = logMessageReceived;
-            if (handler != null) handler(condition, stackTrace, type);
+            if (handler != null && System.Threading.Thread.CurrentThread == Engine.mainThread) handler(condition, stackTrace, type);
         }
     }
 
