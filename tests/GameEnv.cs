@@ -56,6 +56,7 @@ public class GameEnv : IDisposable
         Soldevio.SDK.JhSDKInterface.Reset();
         RecordInterface.Reset();
         FilterWordProxy.isLoadKeyWord = false;
+        KeyWordTools.Instance.keyTreeB = null;
         UnityUtils.bQuitApp = false;
         UpdateParmsData.isFirstEnterGame = false;
     }

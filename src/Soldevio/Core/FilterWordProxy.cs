@@ -197,8 +197,10 @@ namespace Soldevio.Core
                 {
                     int len = QueryLen(word.Substring(1), out symbol, child, symbolNum);
                     // A longer match deeper in the trie beats the word ending here. Otherwise this
-                    // node's depth is the match length.
-                    return 0 < len ? len : child.depth;
+                    // node's depth is the match length, with only the symbols met before it.
+                    if (0 < len) return len;
+                    symbol = symbolNum;
+                    return child.depth;
                 }
                 else
                 {
