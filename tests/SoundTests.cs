@@ -8,7 +8,7 @@ using Xunit;
 
 public class SoundTests
 {
-    /// <summary>Writes the bundle "Sound/name" into the cache folder: one WAV of the given length (8 kHz, 8 bit, mono).</summary>
+    // The bundle "Sound/name" in the cache folder: one 8 kHz 8-bit mono WAV.
     public static void WriteSound(GameEnv env, string name, float seconds)
     {
         int size = (int)(8000 * seconds);
@@ -76,8 +76,8 @@ public class SoundTests
             sm.fltSoundVolume = 0.5f;
             Assert.Equal(0.3f, Source("bgm").volume);
             Assert.Equal(0.5f, Source("hit").volume);
-            Assert.Equal(0.3f, new SoundManager().fltMusicVolume);
-            Assert.Equal(0.5f, new SoundManager().fltSoundVolume);
+            SoundManager next = new SoundManager();
+            Assert.True(next.fltMusicVolume == 0.3f && next.fltSoundVolume == 0.5f);
 
             sm.StopAllEffect();
             Assert.False(sm.IsActiving("hit") || Source("hit").isPlaying);
