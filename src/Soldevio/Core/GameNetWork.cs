@@ -92,10 +92,15 @@ namespace Soldevio.Core
             get { return m_gameSocket; }
         }
 
+        /// <summary>
+        /// Shutdown: closes the connection and forgets the Lua listener, whose VM closes with the
+        /// modules.
+        /// </summary>
         [NoToLua]
         public void Clear()
         {
-
+            Disconnect();
+            onSocketMessage = null;
         }
 
         public void ConnectGame(string ip, int port)
