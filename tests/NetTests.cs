@@ -91,6 +91,7 @@ public class NetTests
                 net.Disconnect();
                 Assert.False(net.bConnected);
                 Assert.Equal(0, peer.Read(new byte[1], 0, 1));
+                peer.Close();
             }
             finally
             {
@@ -130,6 +131,7 @@ public class NetTests
                 Assert.Equal(10000, got[3].Value.intByteLen);
                 got[3].Value.intReadIndex = 9999;
                 Assert.Equal(9, got[3].Value.ReadByte());
+                peer.Close();
             }
             finally
             {
@@ -139,7 +141,7 @@ public class NetTests
     }
 
     [Fact]
-    public void ConnectGameWorksAgainAfterARefusedOrClosedConnection()
+    public void ConnectGameWorksAgainAfterARefusedOrClosedConnectionAndShutdownCloses()
     {
         using (GameEnv env = new GameEnv())
         {
@@ -165,14 +167,16 @@ public class NetTests
 
                 net.ConnectGame("127.0.0.1", port);
                 WaitFor(4, Protocal.Connect);
-                Assert.True(net.bConnected);
+                NetworkStream peer = Accept(listener);
+                Engine.Quit();
+                Assert.Equal(0, peer.Read(new byte[1], 0, 1));
+                Assert.Null(net.gameSocket);
             }
             finally
             {
                 listener.Stop();
             }
 
-            net.Disconnect();
             net.SendMessage(5);
             Assert.True(env.Logged("socket is null : 5"));
         }

@@ -12,7 +12,9 @@ namespace Soldevio.Core
     /// Exception, Disconnect, ConnectTimeOut, with an empty body) are queued and handed to onMessage
     /// from Update, on the main thread, which is also where connectState changes.
     /// Each message is one frame, big-endian as ByteWriter writes: an int32 length counting what
-    /// follows it, the ushort command, then the body (length = 2 + body length).
+    /// follows it, the ushort command, then the body (length = 2 + body length). Commands are ushort
+    /// as GameNetWork sends them; the length is an int32 since a body (ByteWriter.ToArray) is not
+    /// held to the 65535 bytes of ByteWriter's ushort prefixes.
     /// A failed connect gives ConnectFail with Exception (or ConnectTimeOut after ConnectTimeOutMs);
     /// a lost connection gives Disconnect with Exception, one the server closed Disconnect with
     /// Disconnect. DoDisconnect closes quietly and drops what is still queued.
@@ -36,7 +38,7 @@ namespace Soldevio.Core
             public string error;
         }
 
-        public const int ConnectTimeOutMs = 10000;
+        private const int ConnectTimeOutMs = 10000;
         private const int LengthSize = 4;
 
         public string strSocketName;
