@@ -12,7 +12,9 @@ namespace Soldevio.Core
         // TODO(issue 3): every member below.
         public static void PrintType(object obj, params object[] args) { }
         public static string GetMD5(string str) { return null; }
-        public static void UpdatePingValue(float pingValue) { }
+        /// <summary>The last ping Lua reported (StaticInfoShow shows it).</summary>
+        public static float ping;
+        public static void UpdatePingValue(float pingValue) { ping = pingValue; }
         public static long LongSub(long a, long b) { return 0; }
         public static long LongAdd(long a, long b) { return 0; }
         public static float LongDiv(long a, long b) { return 0; }
