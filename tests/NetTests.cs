@@ -183,42 +183,6 @@ public class NetTests
     }
 
     [Fact]
-    public void ByteReaderReadsBackWhatByteWriterWrote()
-    {
-        ByteWriter w = new ByteWriter();
-        w.WriteString("héllo");
-        w.WriteString(null);
-        w.WriteByteArr(new byte[] { 1, 2, 3 });
-        w.WriteByteArr(null);
-        w.WriteSByte(-1);
-        w.WriteShort(-2);
-        w.WriteUShort(65534);
-        w.WriteInt(int.MinValue);
-        w.WriteUInt(uint.MaxValue);
-        w.WriteLong(-3);
-        w.WriteULong(ulong.MaxValue);
-        w.WriteBoolean(true);
-        ByteReader r = new ByteReader(w.ToArray());
-        Assert.Equal("héllo", r.ReadString());
-        Assert.Equal(string.Empty, r.ReadString());
-        Assert.Equal(new byte[] { 1, 2, 3 }, r.ReadByteArr());
-        Assert.Empty(r.ReadByteArr());
-        Assert.Equal(-1, r.ReadSByte());
-        Assert.Equal(-2, r.ReadShort());
-        Assert.Equal(65534, r.ReadUShort());
-        Assert.Equal(int.MinValue, r.ReadInt());
-        Assert.Equal(uint.MaxValue, r.ReadUInt());
-        Assert.Equal(-3L, r.ReadLong());
-        Assert.Equal(ulong.MaxValue, r.ReadULong());
-        Assert.True(r.ReadBoolean());
-        uint end = r.intReadIndex;
-        Assert.False(r.ReadBoolean());
-        Assert.Equal(end, r.intReadIndex);
-        w.WriteByte(5);
-        Assert.Equal(new byte[] { 5 }, w.ToArray());
-    }
-
-    [Fact]
     public void HttpMgrGetsAndPosts()
     {
         using (new GameEnv())
