@@ -69,6 +69,7 @@ public class GameEnv : IDisposable
     {
         Application.logMessageReceived -= OnLog;
         Engine.Clear();
+        foreach (AssetBundle bundle in AssetBundle.GetAllLoadedAssetBundles()) bundle.Unload(true);
         try
         {
             Directory.Delete(persistentPath, true);

@@ -242,7 +242,7 @@ namespace Resource
 
                 if (AssetBundleLoader.LoadState.None == loader.loadState)
                 {
-                    if (m_intCurLoadCount > intLoaderLimit)
+                    if (m_intCurLoadCount >= intLoaderLimit)
                     {
                         if (!m_listRequestLoader.Contains(loader))
                             m_listRequestLoader.Add(loader);
@@ -305,7 +305,7 @@ namespace Resource
 
                 if (AssetBundleLoader.LoadState.None == depLoader.loadState)
                 {
-                    yield return StartCoroutine(depLoader.LoadAsync());
+                    yield return StartCoroutine(depLoader.LoadAsync(OnLoaderLoaded));
                 }
                 else
                 {
