@@ -18,6 +18,7 @@ public class GameEnv : IDisposable
     public GameEnv(string platform = "LinuxPlayer")
     {
         Engine.Clear();
+        foreach (AssetBundle bundle in AssetBundle.GetAllLoadedAssetBundles()) bundle.Unload(true);
         persistentPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_PLATFORM", platform);
         Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", persistentPath);
