@@ -9,10 +9,8 @@ namespace Soldevio.Core
     /// </summary>
     public class CSToLuaInterManager
     {
-        /// <summary>
-        /// The last ping Lua reported, in milliseconds, for the on-screen information.
-        /// </summary>
-        public static float fltPingValue = 0f;
+        /// <summary>The last ping Lua reported (StaticInfoShow shows it).</summary>
+        public static float ping;
 
         public static void PrintType(object obj, params object[] args)
         {
@@ -26,7 +24,7 @@ namespace Soldevio.Core
 
         public static void UpdatePingValue(float pingValue)
         {
-            fltPingValue = pingValue;
+            ping = pingValue;
         }
 
         public static long LongSub(long a, long b)
