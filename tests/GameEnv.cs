@@ -19,6 +19,7 @@ public class GameEnv : IDisposable
     {
         Engine.Clear();
         Time.timeScale = 1f;
+        foreach (AssetBundle bundle in AssetBundle.GetAllLoadedAssetBundles()) bundle.Unload(true);
         persistentPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_PLATFORM", platform);
         Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", persistentPath);
@@ -71,7 +72,6 @@ public class GameEnv : IDisposable
     {
         Application.logMessageReceived -= OnLog;
         Engine.Clear();
-        foreach (AssetBundle bundle in AssetBundle.GetAllLoadedAssetBundles()) bundle.Unload(true);
         try
         {
             Directory.Delete(persistentPath, true);
