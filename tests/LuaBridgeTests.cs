@@ -145,4 +145,34 @@ public class LuaBridgeTests : IDisposable
         Run("Soldevio.Core.UIModelManager.Instance:GetAssetObject('shader', function(obj, parms) asset = obj end, false, 1)");
         Assert.True(Engine.RunUntil(() => Run("return asset")[0] is Shader));
     }
+
+    [Fact]
+    public void UIGameObjectLoadedFromLua()
+    {
+        Run("Soldevio.Core.UIModelManager.Instance:GetUIGameObject('UIPb/Update/UIUpdateView', function(obj, parms) view = obj end)");
+        Assert.True(Engine.RunUntil(() => Run("return view")[0] != null));
+        GameObject view = (GameObject)Run("return view")[0];
+        Assert.Same(LayerManager.Instance.UIRoot2D.transform, view.transform.parent);
+        Assert.NotNull(NxUICommonTools.GetChild<UILabel>(view, "BarLabel"));
+    }
+
+    [Fact]
+    public void SoundPlayedPausedAndStoppedFromLua()
+    {
+        SoundTests.WriteSound(env, "hit", 0.5f);
+        SoundTests.WriteSound(env, "bgm", 0.5f);
+        Run("S = Soldevio.Core.SoundManager.Instance S:PlaySound('hit') S:PlaySound('bgm', true, 1) S.fltMusicVolume = 0.25");
+        Assert.True(Engine.RunUntil(() => SoundTests.Source("bgm") != null && SoundTests.Source("bgm").isPlaying && SoundTests.Source("hit") != null));
+        AudioSource bgm = SoundTests.Source("bgm");
+        Assert.True(bgm.loop);
+        Assert.Equal(0.25f, bgm.volume);
+        Run("S:PauseSound('bgm')");
+        Assert.False(bgm.isPlaying);
+        Run("S:ResumeSound('bgm')");
+        Engine.RunFrames(60);
+        Assert.Equal(new object[] { true, false }, Run("return S:IsActiving('bgm'), S:IsActiving('hit')"));
+        Run("S:StopSound('bgm')");
+        Assert.False(bgm.isPlaying);
+        Assert.Equal(false, Run("return S:IsActiving('bgm')")[0]);
+    }
 }
