@@ -60,6 +60,16 @@ public class GameEnv : IDisposable
         UpdateParmsData.isFirstEnterGame = false;
     }
 
+    /// <summary>
+    /// Starts afresh as a new run of the program would, keeping the persistent folder and preferences.
+    /// </summary>
+    public void Restart()
+    {
+        Engine.Clear();
+        ResetStatics();
+        lock (log) log.Clear();
+    }
+
     public static void SetStatic(Type type, string field, object value)
     {
         type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).SetValue(null, value);

@@ -237,10 +237,9 @@ namespace Resource
                 m_listDown.RemoveAt(0);
                 m_monoBehaviour.StartCoroutine(Load(file));
             }
-            else
+            else if (m_intCurDownCount == m_intTotalCount)
             {
-                // Set by whichever coroutine first finds the queue empty, which can happen while
-                // other downloads are still in flight.
+                // Set by the coroutine that finishes the last download, not while others are still in flight.
                 notComplete = false;
             }
         }

@@ -78,9 +78,10 @@ namespace UnityEngine
             get { return dataPath + "/StreamingAssets"; }
         }
 
+        /// <summary>The cache folder; like the engine's, it exists once asked for.</summary>
         public static string persistentDataPath
         {
-            get { return Setting("GAME_PERSISTENT_PATH", dataPath + "/Persistent").TrimEnd('/'); }
+            get { return Directory.CreateDirectory(Setting("GAME_PERSISTENT_PATH", dataPath + "/Persistent").TrimEnd('/')).FullName; }
         }
 
         public static string temporaryCachePath
