@@ -79,7 +79,9 @@ namespace UnityEngine
         {
             get
             {
-                if (m_bundle == null && m_done && m_error == null) m_bundle = AssetBundle.LoadFromMemory(m_bytes);
+                // Only a zip archive is a bundle; other data (a text file, say) gives no bundle.
+                bool zip = m_bytes.Length > 1 && m_bytes[0] == 'P' && m_bytes[1] == 'K';
+                if (m_bundle == null && m_done && m_error == null && zip) m_bundle = AssetBundle.LoadFromMemory(m_bytes);
                 return m_bundle;
             }
         }
