@@ -22,7 +22,8 @@ public class GameEnv : IDisposable
         Environment.SetEnvironmentVariable("GAME_PLATFORM", platform);
         Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", persistentPath);
         Environment.SetEnvironmentVariable("GAME_PREFS_FILE", null);
-        Environment.SetEnvironmentVariable("http_proxy", null);
+        // Named hosts a test does not serve meet a closed loopback port, never the outside network.
+        Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:1/");
         ResetStatics();
         Application.logMessageReceived += OnLog;
     }
@@ -68,6 +69,7 @@ public class GameEnv : IDisposable
     public void Dispose()
     {
         Application.logMessageReceived -= OnLog;
+        if (BugUploadManager.Exists) BugUploadManager.Instance.SetUpload(false);
         Engine.Clear();
         try
         {

@@ -72,8 +72,8 @@ namespace Soldevio.Core
 		public void OnResToStringOver(string content, byte[] bytes)
 		{
 			
-			// Unlike ToLuaCall, this passes two arguments and does not check that
-			// LuaLoadManager.Instance is non-null.
+			// Unlike ToLuaCall, this passes two arguments.
+			if (null == LuaLoadManager.Instance) return;
 			LuaTable tb = LuaLoadManager.Instance.GetTable("RecordCallback");
 			if(null!=tb)
 			{

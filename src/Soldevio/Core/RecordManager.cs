@@ -82,8 +82,7 @@ namespace Soldevio.Core
 		}
 
 		/// <summary>
-		/// OnConvertOver still fires when the write fails, because CreatFile catches and only logs
-		/// its own exceptions.
+		/// A write that fails is reported through ErrorEvent instead of OnConvertOver.
 		/// </summary>
 		public void StringToRecordFile(byte[] bytes,string fileName){
 			try{
@@ -135,6 +134,7 @@ namespace Soldevio.Core
 			catch(Exception e)
 			{
 				Debug.LogError("CreatFile error:" + e.ToString());
+				throw;
 			}
 		}
 	
