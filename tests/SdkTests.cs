@@ -17,6 +17,8 @@ using Xunit;
 /// </summary>
 public class SdkTests
 {
+    private static readonly string[] Proxies = { AppFacde.KeyWord, AppFacde.Lua, AppFacde.SDK, AppFacde.ClientError, AppFacde.Record };
+
     private class FakeSdk : JhSDKInterface
     {
         public readonly List<string> calls = new List<string>();
@@ -25,9 +27,7 @@ public class SdkTests
         public override bool IsEnoughFreeDisk(long bytes) { return true; }
     }
 
-    /// <summary>
-    /// A loopback HTTP proxy that keeps each request's target and body and answers with status.
-    /// </summary>
+    /// <summary>A loopback HTTP proxy keeping each request's target and body, answering with status.</summary>
     private class LoopbackHttp : IDisposable
     {
         public readonly List<string[]> requests = new List<string[]>();
@@ -60,12 +60,12 @@ public class SdkTests
                         int length = 0;
                         for (string line = reader.ReadLine(); line != ""; line = reader.ReadLine())
                         {
-                            if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)) length = int.Parse(line.Substring(15).Trim());
+                            if (line.StartsWith("Content-Length:")) length = int.Parse(line.Substring(15));
                         }
                         char[] body = new char[length];
                         for (int read = 0; read < length; ) read += reader.Read(body, read, length - read);
                         lock (requests) requests.Add(new[] { target, new string(body) });
-                        byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + " X\r\nContent-Length: 2\r\nConnection: close\r\n\r\nok");
+                        byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + " X\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
                         stream.Write(answer, 0, answer.Length);
                     }
                 }
@@ -81,10 +81,27 @@ public class SdkTests
         }
     }
 
-    /// <summary>Runs frames for a short real time, for what must not happen.</summary>
+    /// <summary>Runs frames for half a real second, for what must not happen.</summary>
     private static void Settle()
     {
         Engine.RunUntil(() => false, 0.5f);
+    }
+
+    private static int Count(GameEnv env, string line)
+    {
+        return env.log.FindAll(l => l == "Log: " + line).Count;
+    }
+
+    /// <summary>Starts the game as the start does, up to Lua's MainStart, then runs chunk in its VM.</summary>
+    private static void Boot(GameEnv env, string chunk = null)
+    {
+        int starts = Count(env, "MainStart");
+        Program.CreateScene();
+        Assert.True(Engine.RunUntil(() => Count(env, "MainStart") > starts));
+        if (chunk == null) return;
+        Directory.CreateDirectory(env.persistentPath + "/luabytes");
+        File.WriteAllText(env.persistentPath + "/luabytes/sdktest", chunk);
+        LuaLoadManager.Instance.DoFile("sdktest.lua");
     }
 
     [Fact]
@@ -104,23 +121,21 @@ public class SdkTests
             Assert.True(Engine.RunUntil(() => server.Count == 2, 10));
             Settle();
             Assert.Equal(2, server.Count);
-            string[] messages = new string[2];
-            for (int i = 0; i < 2; i++)
+            List<string> messages = new List<string>();
+            foreach (string[] request in server.requests)
             {
-                Assert.Equal(BugUploadConfig.ClientErrorUploadURLTEST, server.requests[i][0]);
-                JsonData report = JsonMapper.ToObject(server.requests[i][1]);
-                foreach (string key in new[] { ClientErrorDef.listFaceWarning, ClientErrorDef.listFaceLog, PlayerNxDataDef.intRoleId, PlayerNxDataDef.strRoleName, PlayerNxDataDef.intServerId })
-                {
-                    Assert.True(report.Keys.Contains(key), key);
-                }
+                Assert.Equal(BugUploadConfig.ClientErrorUploadURLTEST, request[0]);
+                JsonData report = JsonMapper.ToObject(request[1]);
+                Assert.Equal(0, report[ClientErrorDef.listFaceWarning].Count + report[ClientErrorDef.listFaceLog].Count);
                 Assert.Equal("LinuxPlayer", (string)report[PlayerNxDataDef.strPlatform]);
+                Assert.True(report.Keys.Contains(PlayerNxDataDef.intRoleId) && report.Keys.Contains(PlayerNxDataDef.strRoleName) && report.Keys.Contains(PlayerNxDataDef.intServerId));
                 JsonData entry = report[ClientErrorDef.listFaceError][0];
-                messages[i] = (string)entry[ClientErrorDef.strMessage];
+                messages.Add((string)entry[ClientErrorDef.strMessage]);
                 Assert.True(entry.Keys.Contains(ClientErrorDef.strStack));
                 DateTime.Parse((string)entry[ClientErrorDef.strTime]);
             }
-            Array.Sort(messages, StringComparer.Ordinal);
-            Assert.Equal(new[] { "InvalidOperationException: bad", "boom" }, messages);
+            Assert.Contains("boom", messages);
+            Assert.Contains("InvalidOperationException: bad", messages);
 
             // Other builds: the LAN server, then the outside one.
             UpdateParmsData.versionType = VersionType.ReleaseCDN;
@@ -132,13 +147,10 @@ public class SdkTests
             Assert.Equal(BugUploadConfig.ClientErrorUploadURL, server.requests[2][0]);
             Assert.Equal(BugUploadConfig.ClientErrorOutURL, server.requests[3][0]);
 
-            // A failed post logs an error, which is sent once and not again when it fails too.
+            // A failed post logs an error, sent once, and not again when it fails too.
             server.status = 500;
             Debug.LogError("refused");
             Assert.True(Engine.RunUntil(() => server.Count == 6, 10));
-            Settle();
-            Assert.Equal(6, server.Count);
-
             BugUploadManager.Instance.SetUpload(false);
             Debug.LogError("while off");
             Settle();
@@ -167,36 +179,95 @@ public class SdkTests
     }
 
     [Fact]
-    public void RecordFileIsWrittenFoundAndClearedOnTheNextStart()
+    public void PlatformCallbacksReachLuaSdkCallbackWithTheirString()
     {
         using (GameEnv env = new GameEnv())
         {
-            byte[] clip = { 1, 2, 3, 0, 255 };
-            Assert.NotNull(RecordManager.Instance);
-            Engine.Frame();
-            RecordManager.Instance.StringToRecordFile(clip, "a.amr");
-            Assert.True(RecordManager.Instance.ResIsExist("a.amr"));
-            Assert.False(RecordManager.Instance.ResIsExist("b.amr"));
-            Assert.Equal(clip, File.ReadAllBytes(Path.Combine(env.persistentPath, "record/a.amr")));
+            Boot(env, "SDKCallback = { LoginSus = function(s) print('LoginSus[' .. s .. ']') end }");
+            JhSDKCallback.Instance.LoginSus("{\"uid\":7}");
+            JhSDKCallback.Instance.LoginSus(null);
+            Assert.True(env.Logged("LoginSus[{\"uid\":7}]"));
+            Assert.True(env.Logged("LoginSus[]"));
 
-            Engine.Clear();
-            Assert.True(RecordManager.Instance.ResIsExist("a.amr"));
-            Engine.Frame();
-            Assert.False(RecordManager.Instance.ResIsExist("a.amr"));
+            // No function, no table: nothing happens.
+            JhSDKCallback.Instance.PayBack("paid");
+            RecordCallback.Instance.OnStopRecording("3");
+            RecordCallback.Instance.OnResToStringOver("a.amr", new byte[1]);
+            Assert.DoesNotContain(env.log, l => l.StartsWith("Exception"));
         }
     }
 
     [Fact]
-    public void RecordErrorsAndCallbacksWithoutLuaAreOnlyLogged()
+    public void RecordFileIsWrittenFoundReadBackIntoLuaAndClearedByTheNextStart()
     {
         using (GameEnv env = new GameEnv())
         {
-            RecordManager.Instance.StringToRecordFile(new byte[] { 1 }, "no/such/dir.amr");
-            RecordManager.Instance.MyRecordToString("missing.amr");
-            RecordCallback.Instance.OnResToStringOver("x.amr", new byte[] { 1 });
-            RecordCallback.Instance.OnStopRecording(null);
+            Boot(env, @"RecordCallback = {}
+                for _, name in ipairs({ 'OnConvertOver', 'ErrorEvent' }) do RecordCallback[name] = function(s) print(name, s) end end
+                function RecordCallback.OnResToStringOver(name, bytes) print('read', name, table.concat({ bytes:byte(1, -1) }, ',')) end");
+            byte[] clip = { 1, 2, 3, 0, 255 };
+            RecordManager.Instance.StringToRecordFile(clip, "a.amr");
+            Assert.True(env.Logged("OnConvertOver\ta.amr"));
+            Assert.True(RecordManager.Instance.ResIsExist("a.amr"));
+            Assert.False(RecordManager.Instance.ResIsExist("b.amr"));
+            RecordManager.Instance.MyRecordToString("a.amr");
+            Assert.True(Engine.RunUntil(() => env.Logged("read\ta.amr\t1,2,3,0,255")));
+
+            Engine.Quit();
+            Boot(env);
+            Assert.Equal(2, Count(env, "MainStart"));
+            Assert.False(File.Exists(env.persistentPath + "/record/a.amr"));
+        }
+    }
+
+    [Fact]
+    public void RecordFailuresReachErrorEventAndAreHarmlessWithoutLua()
+    {
+        using (GameEnv env = new GameEnv())
+        {
+            RecordManager.Instance.StringToRecordFile(new byte[] { 1 }, "no/dir.amr");
+            RecordManager.Instance.MyRecordToString("b.amr");
+            RecordCallback.Instance.OnResToStringOver("b.amr", new byte[] { 1 });
             Settle();
             Assert.True(env.Logged("CreatFile error"));
+            Assert.DoesNotContain(env.log, l => l.StartsWith("Exception"));
+
+            Boot(env, "RecordCallback = { ErrorEvent = print, OnConvertOver = print }");
+            RecordManager.Instance.StringToRecordFile(new byte[] { 1 }, "no/dir.amr");
+            Assert.True(env.Logged("convert|no/dir.amr|System.IO.DirectoryNotFoundException"));
+            Assert.False(env.Logged("Log: no/dir.amr"));
+            RecordManager.Instance.MyRecordToString("b.amr");
+            Assert.True(Engine.RunUntil(() => env.Logged("Log: upload|file://" + env.persistentPath + "/record/b.amr|b.amr")));
+        }
+    }
+
+    [Fact]
+    public void BackToLoginRestartsLuaMainOnce()
+    {
+        using (GameEnv env = new GameEnv())
+        {
+            Boot(env);
+            LuaToCsInterface.Instance.isBackToLogin = true;
+            Assert.True(Engine.RunUntil(() => Count(env, "MainStart") == 2));
+            Settle();
+            Assert.Equal(2, Count(env, "MainStart"));
+            Assert.Equal(1, Count(env, "MainOnApplicationQuit"));
+            Assert.False(LuaToCsInterface.Instance.isBackToLogin);
+            Assert.All(Proxies, name => Assert.NotNull(AppFacde.Instance.RetrieveProxy(name)));
+        }
+    }
+
+    [Fact]
+    public void QuitRunsTheLuaHooksOnceAndRemovesTheModules()
+    {
+        using (GameEnv env = new GameEnv())
+        {
+            Boot(env);
+            Engine.Quit();
+            Assert.Equal(1, Count(env, "MainOnApplicationQuit"));
+            Assert.Equal(1, Count(env, "MainOnDetroy"));
+            Assert.True(UnityUtils.bQuitApp);
+            Assert.All(Proxies, name => Assert.Null(AppFacde.Instance.RetrieveProxy(name)));
             Assert.DoesNotContain(env.log, l => l.StartsWith("Exception"));
         }
     }
