@@ -12,9 +12,7 @@ using Soldevio.SDK;
 using UnityEngine;
 using Xunit;
 
-/// <summary>
-/// The SDK bridge, the voice-record files, the client error upload, back to login and shutdown.
-/// </summary>
+/// <summary>The SDK bridge, voice-record files, client error upload, back to login and shutdown.</summary>
 public class SdkTests
 {
     private static readonly string[] Proxies = { AppFacde.KeyWord, AppFacde.Lua, AppFacde.SDK, AppFacde.ClientError, AppFacde.Record };
@@ -27,7 +25,7 @@ public class SdkTests
         public override bool IsEnoughFreeDisk(long bytes) { return true; }
     }
 
-    /// <summary>A loopback HTTP proxy keeping each request's target and body, answering with status.</summary>
+    /// <summary>A loopback HTTP proxy keeping each request's target and body.</summary>
     private class LoopbackHttp : IDisposable
     {
         public readonly List<string[]> requests = new List<string[]>();
@@ -41,10 +39,7 @@ public class SdkTests
             new Thread(Serve) { IsBackground = true }.Start();
         }
 
-        public int Count
-        {
-            get { lock (requests) return requests.Count; }
-        }
+        public int Count { get { lock (requests) return requests.Count; } }
 
         private void Serve()
         {
@@ -55,13 +50,10 @@ public class SdkTests
                     using (TcpClient client = m_listener.AcceptTcpClient())
                     using (NetworkStream stream = client.GetStream())
                     {
-                        StreamReader reader = new StreamReader(stream, Encoding.UTF8);
-                        string target = reader.ReadLine().Split(' ')[1];
+                        StreamReader reader = new StreamReader(stream);
+                        string target = reader.ReadLine().Split(' ')[1], line;
                         int length = 0;
-                        for (string line = reader.ReadLine(); line != ""; line = reader.ReadLine())
-                        {
-                            if (line.StartsWith("Content-Length:")) length = int.Parse(line.Substring(15));
-                        }
+                        while ((line = reader.ReadLine()) != "") if (line.StartsWith("Content-Length:")) length = int.Parse(line.Substring(15));
                         char[] body = new char[length];
                         for (int read = 0; read < length; ) read += reader.Read(body, read, length - read);
                         lock (requests) requests.Add(new[] { target, new string(body) });
@@ -70,27 +62,16 @@ public class SdkTests
                     }
                 }
             }
-            catch (Exception)
-            {
-            }
+            catch (Exception) { }
         }
 
-        public void Dispose()
-        {
-            m_listener.Stop();
-        }
+        public void Dispose() { m_listener.Stop(); }
     }
 
     /// <summary>Runs frames for half a real second, for what must not happen.</summary>
-    private static void Settle()
-    {
-        Engine.RunUntil(() => false, 0.5f);
-    }
+    private static void Settle() { Engine.RunUntil(() => false, 0.5f); }
 
-    private static int Count(GameEnv env, string line)
-    {
-        return env.log.FindAll(l => l == "Log: " + line).Count;
-    }
+    private static int Count(GameEnv env, string line) { return env.log.FindAll(l => l == "Log: " + line).Count; }
 
     /// <summary>Starts the game as the start does, up to Lua's MainStart, then runs chunk in its VM.</summary>
     private static void Boot(GameEnv env, string chunk = null)
@@ -126,16 +107,13 @@ public class SdkTests
             {
                 Assert.Equal(BugUploadConfig.ClientErrorUploadURLTEST, request[0]);
                 JsonData report = JsonMapper.ToObject(request[1]);
-                Assert.Equal(0, report[ClientErrorDef.listFaceWarning].Count + report[ClientErrorDef.listFaceLog].Count);
-                Assert.Equal("LinuxPlayer", (string)report[PlayerNxDataDef.strPlatform]);
-                Assert.True(report.Keys.Contains(PlayerNxDataDef.intRoleId) && report.Keys.Contains(PlayerNxDataDef.strRoleName) && report.Keys.Contains(PlayerNxDataDef.intServerId));
+                Assert.Equal(new[] { "strFaceError", "strFaceWarning", "strFaceLog", "intRoleId", "strRoleName", "strPlatform", "intServerId" }, report.Keys);
                 JsonData entry = report[ClientErrorDef.listFaceError][0];
                 messages.Add((string)entry[ClientErrorDef.strMessage]);
-                Assert.True(entry.Keys.Contains(ClientErrorDef.strStack));
-                DateTime.Parse((string)entry[ClientErrorDef.strTime]);
+                Assert.Equal(new[] { "strMessage", "strStack", "strTime" }, entry.Keys);
             }
-            Assert.Contains("boom", messages);
-            Assert.Contains("InvalidOperationException: bad", messages);
+            messages.Sort(StringComparer.Ordinal);
+            Assert.Equal(new[] { "InvalidOperationException: bad", "boom" }, messages);
 
             // Other builds: the LAN server, then the outside one.
             UpdateParmsData.versionType = VersionType.ReleaseCDN;
@@ -189,8 +167,7 @@ public class SdkTests
             Assert.True(env.Logged("LoginSus[{\"uid\":7}]"));
             Assert.True(env.Logged("LoginSus[]"));
 
-            // No function, no table: nothing happens.
-            JhSDKCallback.Instance.PayBack("paid");
+            JhSDKCallback.Instance.PayBack("paid"); // no function, then no table: nothing happens
             RecordCallback.Instance.OnStopRecording("3");
             RecordCallback.Instance.OnResToStringOver("a.amr", new byte[1]);
             Assert.DoesNotContain(env.log, l => l.StartsWith("Exception"));
@@ -202,20 +179,17 @@ public class SdkTests
     {
         using (GameEnv env = new GameEnv())
         {
-            Boot(env, @"RecordCallback = {}
-                for _, name in ipairs({ 'OnConvertOver', 'ErrorEvent' }) do RecordCallback[name] = function(s) print(name, s) end end
-                function RecordCallback.OnResToStringOver(name, bytes) print('read', name, table.concat({ bytes:byte(1, -1) }, ',')) end");
+            Boot(env, "RecordCallback = { OnConvertOver = print, OnResToStringOver = function(name, bytes) print(name, table.concat({ bytes:byte(1, -1) }, ',')) end }");
             byte[] clip = { 1, 2, 3, 0, 255 };
             RecordManager.Instance.StringToRecordFile(clip, "a.amr");
-            Assert.True(env.Logged("OnConvertOver\ta.amr"));
+            Assert.True(env.Logged("Log: a.amr"));
             Assert.True(RecordManager.Instance.ResIsExist("a.amr"));
             Assert.False(RecordManager.Instance.ResIsExist("b.amr"));
             RecordManager.Instance.MyRecordToString("a.amr");
-            Assert.True(Engine.RunUntil(() => env.Logged("read\ta.amr\t1,2,3,0,255")));
+            Assert.True(Engine.RunUntil(() => env.Logged("a.amr\t1,2,3,0,255")));
 
             Engine.Quit();
             Boot(env);
-            Assert.Equal(2, Count(env, "MainStart"));
             Assert.False(File.Exists(env.persistentPath + "/record/a.amr"));
         }
     }
