@@ -91,7 +91,7 @@ public class LuaBridgeTests : IDisposable
             CS.LongMul(2, 9007199254740993), CS.LongMul(1.5, 4)");
         Assert.Equal(new object[] { 9007199254740995L, -9007199254740995L, 5L, 3.5, -4.0, true, true, false, 18014398509481986L, 6L }, r);
         Run("CS.UpdatePingValue(35) CS.PrintType('text', 1, true)");
-        Assert.Equal(35f, CSToLuaInterManager.fltPingValue);
+        Assert.Equal(35f, CSToLuaInterManager.ping);
         Assert.True(env.Logged("System.String 1 True"));
     }
 
