@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using LitJson;
@@ -237,7 +238,10 @@ public class SdkTests
         using (GameEnv env = new GameEnv())
         {
             Boot(env);
+            Thread worker = null;
+            Assert.True(Engine.RunUntil(() => (worker = (Thread)typeof(UnSerialConfig).GetField("m_thread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UnSerialConfig.Instance)) != null));
             Engine.Quit();
+            Assert.False(worker.IsAlive);
             Assert.Equal(1, Count(env, "MainOnApplicationQuit"));
             Assert.Equal(1, Count(env, "MainOnDetroy"));
             Assert.True(UnityUtils.bQuitApp);
