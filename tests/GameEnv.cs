@@ -45,6 +45,7 @@ public class GameEnv : IDisposable
     /// </summary>
     private static void ResetStatics()
     {
+        if (BugUploadManager.Exists) BugUploadManager.Instance.SetUpload(false);
         foreach (Type t in typeof(ApplicationStart).Assembly.GetTypes())
         {
             for (Type b = t.BaseType; b != null; b = b.BaseType)
