@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Reflection;
 using Resource;
 using Soldevio.Core;
@@ -73,6 +74,33 @@ public class GameEnv : IDisposable
         Engine.Clear();
         ResetStatics();
         lock (log) log.Clear();
+    }
+
+    /// <summary>
+    /// A bundle file's bytes: a zip archive of the entries, given as name then content (text or bytes).
+    /// </summary>
+    public static byte[] Bundle(params object[] entries)
+    {
+        MemoryStream ms = new MemoryStream();
+        using (ZipArchive zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
+        {
+            for (int i = 0; i < entries.Length; i += 2)
+            {
+                byte[] data = entries[i + 1] as byte[] ?? System.Text.Encoding.UTF8.GetBytes((string)entries[i + 1]);
+                using (Stream s = zip.CreateEntry((string)entries[i]).Open()) s.Write(data, 0, data.Length);
+            }
+        }
+        return ms.ToArray();
+    }
+
+    /// <summary>
+    /// Writes the bundle into the cache folder, where the loaders look first.
+    /// </summary>
+    public void WriteBundle(string name, params object[] entries)
+    {
+        string path = Path.Combine(persistentPath, name);
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllBytes(path, Bundle(entries));
     }
 
     public static void SetStatic(Type type, string field, object value)

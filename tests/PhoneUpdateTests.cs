@@ -43,14 +43,7 @@ public class PhoneUpdateTests
     {
         string[] v = version.Split(':');
         UpdateFileInfoDic dic = new UpdateFileInfoDic { strAppVersion = v[0], strResVersion = v[1], strCodeVersion = v[2], dicResInfo = Dic(files) };
-        MemoryStream ms = new MemoryStream();
-        using (ZipArchive zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
-        using (Stream s = zip.CreateEntry("assetlist.bytes").Open())
-        {
-            byte[] data = UpdateUtils.SerializeToBytes(dic);
-            s.Write(data, 0, data.Length);
-        }
-        return ms.ToArray();
+        return GameEnv.Bundle("assetlist.bytes", UpdateUtils.SerializeToBytes(dic));
     }
 
     private static UpdateFileInfoDic Cached(GameEnv env)

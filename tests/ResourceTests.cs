@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using Resource;
 using Soldevio.Core;
 using UnityEngine;
@@ -14,20 +13,6 @@ public class ResourceTests
 {
     private const string View = "UIPb/Test/TestView";
 
-    private static void WriteBundle(GameEnv env, string name, params object[] entries)
-    {
-        string path = Path.Combine(env.persistentPath, name);
-        Directory.CreateDirectory(Path.GetDirectoryName(path));
-        using (ZipArchive zip = new ZipArchive(File.Create(path), ZipArchiveMode.Create))
-        {
-            for (int i = 0; i < entries.Length; i += 2)
-            {
-                byte[] data = entries[i + 1] as byte[] ?? System.Text.Encoding.UTF8.GetBytes((string)entries[i + 1]);
-                using (Stream s = zip.CreateEntry((string)entries[i]).Open()) s.Write(data, 0, data.Length);
-            }
-        }
-    }
-
     /// <summary>Writes the bundles, then runs UpdateManager.Load as the start does.</summary>
     private static ResourceManager Boot(GameEnv env)
     {
@@ -35,14 +20,14 @@ public class ResourceTests
         merge.dicMerge["UI/Panel"] = new MergeBundleConfigBVo { strBundle = "ui/panel", strAssetName = "rtpanel" };
         MemoryStream ms = new MemoryStream();
         ProtoBuf.Serializer.Serialize(ms, merge);
-        WriteBundle(env, "mergeconfig", "mergeconfig.bytes", ms.ToArray());
-        WriteBundle(env, "Android", "AssetBundleManifest", "uipb/test/testview: atlas/common\n");
-        WriteBundle(env, "uipb/test/testview", "TestView.prefab", "TestView\nTestView/Body\nTestView/Body/Title UILabel\n");
-        WriteBundle(env, "atlas/common", "rtatlas.txt", "atlas");
-        WriteBundle(env, "data/text", "rttext.txt", "hello");
-        WriteBundle(env, "ui/panel", "rtmain.txt", "main", "rtpanel.txt", "panel");
-        WriteBundle(env, "font/fontsimhei", "rtfont.txt", "font");
-        for (int i = 1; i <= 5; i++) WriteBundle(env, "q/" + i, "rtq" + i + ".txt", "q");
+        env.WriteBundle("mergeconfig", "mergeconfig.bytes", ms.ToArray());
+        env.WriteBundle("Android", "AssetBundleManifest", "uipb/test/testview: atlas/common\n");
+        env.WriteBundle("uipb/test/testview", "TestView.prefab", "TestView\nTestView/Body\nTestView/Body/Title UILabel\n");
+        env.WriteBundle("atlas/common", "rtatlas.txt", "atlas");
+        env.WriteBundle("data/text", "rttext.txt", "hello");
+        env.WriteBundle("ui/panel", "rtmain.txt", "main", "rtpanel.txt", "panel");
+        env.WriteBundle("font/fontsimhei", "rtfont.txt", "font");
+        for (int i = 1; i <= 5; i++) env.WriteBundle("q/" + i, "rtq" + i + ".txt", "q");
         bool ready = false;
         UpdateManager.Instance.StartCoroutine(UpdateManager.Instance.Load(() => ready = true));
         Assert.True(Engine.RunUntil(() => ready, 5));

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using Resource;
 using Soldevio.Core;
 using UnityEngine;
@@ -217,12 +216,7 @@ public class SceneTests
     {
         using (new GameEnv())
         {
-            MemoryStream zip = new MemoryStream();
-            using (ZipArchive archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
-            {
-                foreach (string name in new[] { "Unlit.shader", "Spine.shader", "Proj.shader" }) archive.CreateEntry(name);
-            }
-            AssetBundle bundle = AssetBundle.LoadFromMemory(zip.ToArray());
+            AssetBundle bundle = AssetBundle.LoadFromMemory(GameEnv.Bundle("Unlit.shader", "", "Spine.shader", "", "Proj.shader", ""));
             try
             {
                 GameObject root = new GameObject("model");

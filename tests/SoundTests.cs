@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using Resource;
 using Soldevio.Core;
 using UnityEngine;
@@ -17,9 +16,7 @@ public class SoundTests
         w.Write("RIFF".ToCharArray()); w.Write(36 + size); w.Write("WAVEfmt ".ToCharArray());
         w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
         w.Write("data".ToCharArray()); w.Write(size); w.Write(new byte[size]);
-        Directory.CreateDirectory(env.persistentPath + "/sound");
-        using (ZipArchive zip = new ZipArchive(File.Create(env.persistentPath + "/sound/" + name), ZipArchiveMode.Create))
-        using (Stream s = zip.CreateEntry(name + ".wav").Open()) s.Write(wav.ToArray(), 0, (int)wav.Length);
+        env.WriteBundle("sound/" + name, name + ".wav", wav.ToArray());
     }
 
     public static AudioSource Source(string name)
