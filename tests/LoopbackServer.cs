@@ -9,12 +9,14 @@ using System.Threading;
 /// <summary>
 /// An HTTP server on 127.0.0.1 standing in for the game's CDN and download hosts, reached directly or
 /// as the http_proxy (a proxied request names the absolute URL). It answers by path (null: 404),
-/// honours "Range: bytes=N-" and records each request as "METHOD path N".
+/// honours "Range: bytes=N-", records each request as "METHOD path N" and each posted body with the
+/// request's target in posts.
 /// </summary>
 public class LoopbackServer : IDisposable
 {
     private readonly TcpListener m_listener = new TcpListener(IPAddress.Loopback, 0);
     public readonly List<string> requests = new List<string>();
+    public readonly List<string[]> posts = new List<string[]>();
     public Func<string, byte[]> answer;
 
     public LoopbackServer()
@@ -56,13 +58,20 @@ public class LoopbackServer : IDisposable
             {
                 StreamReader reader = new StreamReader(stream, Encoding.ASCII);
                 string[] line = reader.ReadLine().Split(' ');
-                int from = 0;
+                int from = 0, length = 0;
                 for (string h = reader.ReadLine(); !string.IsNullOrEmpty(h); h = reader.ReadLine())
                 {
                     if (h.StartsWith("Range: bytes=", StringComparison.OrdinalIgnoreCase)) from = int.Parse(h.Substring(13).TrimEnd('-'));
+                    if (h.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)) length = int.Parse(h.Substring(15));
                 }
+                char[] posted = new char[length];
+                for (int read = 0; read < length; ) read += reader.Read(posted, read, length - read);
                 string path = new Uri(new Uri("http://host"), line[1]).AbsolutePath;
-                lock (requests) requests.Add(line[0] + " " + path + " " + from);
+                lock (requests)
+                {
+                    if (line[0] == "POST") posts.Add(new[] { line[1], new string(posted) });
+                    requests.Add(line[0] + " " + path + " " + from);
+                }
                 byte[] body = answer(path);
                 string status = body == null ? "404 Not Found" : from > 0 ? "206 Partial Content" : "200 OK";
                 body = body ?? new byte[0];

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using LitJson;
 using Resource;
@@ -26,47 +23,12 @@ public class SdkTests
         public override bool IsEnoughFreeDisk(long bytes) { return true; }
     }
 
-    /// <summary>A loopback HTTP proxy keeping each request's target and body.</summary>
-    private class LoopbackHttp : IDisposable
+    /// <summary>A loopback HTTP server as the proxy for every named host, answering each request empty.</summary>
+    private static LoopbackServer Proxy()
     {
-        public readonly List<string[]> requests = new List<string[]>();
-        public volatile int status = 200;
-        private readonly TcpListener m_listener = new TcpListener(IPAddress.Loopback, 0);
-
-        public LoopbackHttp()
-        {
-            m_listener.Start();
-            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + ((IPEndPoint)m_listener.LocalEndpoint).Port + "/");
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        public int Count { get { lock (requests) return requests.Count; } }
-
-        private void Serve()
-        {
-            try
-            {
-                while (true)
-                {
-                    using (TcpClient client = m_listener.AcceptTcpClient())
-                    using (NetworkStream stream = client.GetStream())
-                    {
-                        StreamReader reader = new StreamReader(stream);
-                        string target = reader.ReadLine().Split(' ')[1], line;
-                        int length = 0;
-                        while ((line = reader.ReadLine()) != "") if (line.StartsWith("Content-Length:")) length = int.Parse(line.Substring(15));
-                        char[] body = new char[length];
-                        for (int read = 0; read < length; ) read += reader.Read(body, read, length - read);
-                        lock (requests) requests.Add(new[] { target, new string(body) });
-                        byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + " X\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
-                        stream.Write(answer, 0, answer.Length);
-                    }
-                }
-            }
-            catch (Exception) { }
-        }
-
-        public void Dispose() { m_listener.Stop(); }
+        LoopbackServer server = new LoopbackServer { answer = p => new byte[0] };
+        Environment.SetEnvironmentVariable("http_proxy", server.url);
+        return server;
     }
 
     /// <summary>Runs frames for half a real second, for what must not happen.</summary>
@@ -90,7 +52,7 @@ public class SdkTests
     public void ErrorsAreUploadedOnceAsJsonToTheAddressTheBuildCallsForWhileUploadIsOn()
     {
         using (new GameEnv())
-        using (LoopbackHttp server = new LoopbackHttp())
+        using (LoopbackServer server = Proxy())
         {
             UpdateParmsData.networkType = NetworkType.LAN;
             UpdateParmsData.versionType = VersionType.Debug;
@@ -100,11 +62,11 @@ public class SdkTests
             Debug.LogError("boom");
             Debug.LogError("boom");
             Debug.LogException(new InvalidOperationException("bad"));
-            Assert.True(Engine.RunUntil(() => server.Count == 2, 10));
+            Assert.True(Engine.RunUntil(() => server.Count("POST ") == 2, 10));
             Settle();
-            Assert.Equal(2, server.Count);
+            Assert.Equal(2, server.Count("POST "));
             List<string> messages = new List<string>();
-            foreach (string[] request in server.requests)
+            foreach (string[] request in server.posts)
             {
                 Assert.Equal(BugUploadConfig.ClientErrorUploadURLTEST, request[0]);
                 JsonData report = JsonMapper.ToObject(request[1]);
@@ -119,21 +81,21 @@ public class SdkTests
             // Other builds: the LAN server, then the outside one.
             UpdateParmsData.versionType = VersionType.ReleaseCDN;
             Debug.LogError("on lan");
-            Assert.True(Engine.RunUntil(() => server.Count == 3, 10));
+            Assert.True(Engine.RunUntil(() => server.Count("POST ") == 3, 10));
             UpdateParmsData.networkType = NetworkType.WAN;
             Debug.LogError("on wan");
-            Assert.True(Engine.RunUntil(() => server.Count == 4, 10));
-            Assert.Equal(BugUploadConfig.ClientErrorUploadURL, server.requests[2][0]);
-            Assert.Equal(BugUploadConfig.ClientErrorOutURL, server.requests[3][0]);
+            Assert.True(Engine.RunUntil(() => server.Count("POST ") == 4, 10));
+            Assert.Equal(BugUploadConfig.ClientErrorUploadURL, server.posts[2][0]);
+            Assert.Equal(BugUploadConfig.ClientErrorOutURL, server.posts[3][0]);
 
             // A failed post logs an error, sent once, and not again when it fails too.
-            server.status = 500;
+            server.answer = p => null;
             Debug.LogError("refused");
-            Assert.True(Engine.RunUntil(() => server.Count == 6, 10));
+            Assert.True(Engine.RunUntil(() => server.Count("POST ") == 6, 10));
             BugUploadManager.Instance.SetUpload(false);
             Debug.LogError("while off");
             Settle();
-            Assert.Equal(6, server.Count);
+            Assert.Equal(6, server.Count("POST "));
             UpdateParmsData.networkType = NetworkType.LAN;
             UpdateParmsData.versionType = VersionType.Debug;
         }
