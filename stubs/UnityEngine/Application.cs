@@ -79,10 +79,22 @@ namespace UnityEngine
             get { return dataPath + "/StreamingAssets"; }
         }
 
-        /// <summary>The cache folder; like the engine's, it exists once asked for.</summary>
+        private static string s_persistentSetting;
+        private static string s_persistentPath;
+
+        /// <summary>The cache folder; like the engine's, it exists once asked for (made once per setting).</summary>
         public static string persistentDataPath
         {
-            get { return Directory.CreateDirectory(Setting("GAME_PERSISTENT_PATH", dataPath + "/Persistent").TrimEnd('/')).FullName; }
+            get
+            {
+                string setting = Setting("GAME_PERSISTENT_PATH", dataPath + "/Persistent").TrimEnd('/');
+                if (setting != s_persistentSetting)
+                {
+                    s_persistentPath = Directory.CreateDirectory(setting).FullName;
+                    s_persistentSetting = setting;
+                }
+                return s_persistentPath;
+            }
         }
 
         public static string temporaryCachePath
