@@ -38,11 +38,12 @@ public class PhoneUpdateTests
         return dic;
     }
 
-    /// <summary>The asset list bundle: versions "app:res:lua" and the files.</summary>
+    /// <summary>The asset list bundle: versions "app:res:lua" and the files (those under luabytes/ are Lua).</summary>
     private static byte[] AssetList(string version, params UpdateFileInfo[] files)
     {
         string[] v = version.Split(':');
-        UpdateFileInfoDic dic = new UpdateFileInfoDic { strAppVersion = v[0], strResVersion = v[1], strCodeVersion = v[2], dicResInfo = Dic(files) };
+        UpdateFileInfoDic dic = new UpdateFileInfoDic { strAppVersion = v[0], strResVersion = v[1], strCodeVersion = v[2] };
+        foreach (UpdateFileInfo f in files) (f.name.StartsWith("luabytes/") ? dic.dicLuaInfo : dic.dicResInfo)[f.name] = f;
         return GameEnv.Bundle("assetlist.bytes", UpdateUtils.SerializeToBytes(dic));
     }
 
@@ -224,6 +225,38 @@ public class PhoneUpdateTests
             Assert.Equal(c, Read(env, "data/c"));
             Assert.Equal(1, server.Count("/Android/mod/m1"));
             Assert.Equal(Bytes("1:2:1"), Read(env, "version.txt"));
+        }
+    }
+
+    [Fact]
+    public void DownModulesKeepsTheLuaFilesInTheAssetListSoTheNextReleaseFetchesOnlyWhatChanged()
+    {
+        byte[] main = Bytes("print('main')"), extra = Bytes("print('extra')");
+        string version = "1:2:2";
+        byte[] list = AssetList(version, Info("luabytes/Main", main, UpdateFileTag.IsLua));
+        using (GameEnv env = new GameEnv("Android"))
+        using (LoopbackServer server = Cdn(n => n == "version.txt" ? Bytes(version) : n == "assetlist" ? list
+            : n == "luabytes/Main" ? main : n == "luabytes/Extra" ? extra : n.StartsWith("mod/") ? Bytes("module") : null))
+        {
+            // The first start updates, the second finds nothing new; each then downloads a module.
+            foreach (string module in new[] { "mod/m1", "mod/m2" })
+            {
+                Start(env);
+                DynLoadConfigData config = new DynLoadConfigData();
+                config.dicResModules["module"] = new List<UpdateFileInfo> { new UpdateFileInfo(module, "1", 1) };
+                ResourceManager.Instance.SetLoadingConfig(config);
+                int result = -1;
+                ResourceManager.Instance.DownModules("module", r => result = r);
+                Assert.True(Engine.RunUntil(() => result == 1));
+                Assert.Equal(new[] { "luabytes/Main" }, Cached(env).dicLuaInfo.Keys);
+                env.Restart();
+            }
+
+            version = "1:2:3";
+            list = AssetList(version, Info("luabytes/Main", main, UpdateFileTag.IsLua), Info("luabytes/Extra", extra, UpdateFileTag.IsLua));
+            Start(env);
+            Assert.Equal(extra, Read(env, "luabytes/Extra"));
+            Assert.Equal(1, server.Count("/Android/luabytes/Main"));
         }
     }
 

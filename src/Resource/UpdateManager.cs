@@ -195,6 +195,7 @@ namespace Resource
             saveData.strAppVersion = UpdateParmsData.strAppVersion;
             saveData.strCodeVersion = UpdateParmsData.strCodeVersion;
             saveData.dicResInfo = m_dicResVesData;
+            saveData.dicLuaInfo = m_dicLuaVesData;
             bool hasNewRes = false;
 
             for (int i = 0, max = listRes.Count; i < max; ++i)
@@ -483,6 +484,7 @@ namespace Resource
                 UpdateParmsData.strAppVersion = dataLocalFile.strAppVersion;
                 UpdateParmsData.strCodeVersion = dataLocalFile.strCodeVersion;
                 m_dicResVesData = dataLocalFile.dicResInfo;
+                m_dicLuaVesData = dataLocalFile.dicLuaInfo;
             }
             else
             {
