@@ -242,7 +242,7 @@ public class SceneScrollScript : MonoBehaviour
 
     void OnDragStart(GameObject obj)
     {
-        if(!m_pressOther)
+        if(!m_pressOther && m_isCanDrag)
         {
             bool canDrag=false;
             // With several touches, a new drag is ignored while one is already running.

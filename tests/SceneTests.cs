@@ -72,6 +72,22 @@ public class SceneTests
     }
 
     [Fact]
+    public void ContentThatFitsTheScreenDoesNotDrag()
+    {
+        using (new GameEnv())
+        {
+            SceneScrollScript s = Scroll(700);
+            List<int> moved = new List<int>();
+            s.onMoved = moved.Add;
+            Drag(LayerManager.Instance.UIRoot2D, 5, 12);
+            Release(LayerManager.Instance.UIRoot2D);
+            Engine.RunFrames(10);
+            Assert.Equal(Vector3.zero, s.position);
+            Assert.Empty(moved);
+        }
+    }
+
+    [Fact]
     public void ScrollPoistionSpringsInRealTimeToTheClampedTarget()
     {
         using (new GameEnv())
