@@ -76,6 +76,8 @@ public class FilterWordTests
             Assert.Equal("*!c", tools.Replace("ab!c"));
             Assert.Equal("*", tools.Replace("a b-c,d"));
             Assert.True(tools.Query("x y"));
+            Assert.Equal("hi, *!", tools.Replace("hi, ab!"));
+            Assert.False(tools.Query("!ab"));
             Assert.Equal("12*34", tools.Replace("12xy34"));
             Assert.False(tools.Query("x"));
             Assert.Equal("12x", tools.Replace("12x"));

@@ -180,12 +180,12 @@ namespace Soldevio.Core
             char key = word[0];
             foreach (char c in sym)
             {
-                if (key == c)
+                // Inside a word a symbol is consumed without moving down the trie; before its
+                // first character it is no part of the match.
+                if (key == c && parent != keyTreeB)
                 {
                     symbolNum++;
                     symbol = symbolNum;
-                    // A symbol is consumed without moving down the trie, so leading symbols also
-                    // count even when no word follows.
                     return QueryLen(word.Substring(1), out symbol, parent, symbolNum);
                 }
             }
