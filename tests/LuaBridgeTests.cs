@@ -113,6 +113,10 @@ public class LuaBridgeTests : IDisposable
         Assert.IsType<UIButton>(Run("return CS.AddComponent(...)", parent, typeof(UIButton))[0]);
         Assert.IsType<UISprite>(Run("return CS.AddComponent(..., 'UISprite')", child)[0]);
         Assert.IsType<UISprite>(Run("return CS.GetChildComponent(..., '0', 'UISprite')", parent)[0]);
+        AudioSource source = (AudioSource)Run("return CS.AddComponent(..., 'AudioSource')", child)[0];
+        Assert.Same(source, Run("return CS.TryGetComponent(..., 'UnityEngine.AudioSource')", child)[0]);
+        Assert.Same(source, Run("return CS.GetChildComponent(..., '0', 'AudioSource')", parent)[0]);
+        Assert.IsType<RecordCallback>(Run("return CS.TryGetComponent(..., 'RecordCallback')", child)[0]);
 
         Assert.Contains("no overload for method takes '1' arguments", Error("CS.LongAdd(1)"));
         Assert.Contains("bad argument #1 (int64 expected, got string)", Error("CS.LongAdd('x', 1)"));

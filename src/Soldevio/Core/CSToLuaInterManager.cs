@@ -172,16 +172,22 @@ namespace Soldevio.Core
         }
 
         /// <summary>
-        /// A type by name from the game's code, or else from the engine's and the UI's.
+        /// A component class by its name, with or without its namespace (as GetComponent takes it),
+        /// from the game's code, or else from the engine's and the UI's.
         /// </summary>
         private static Type TypeOf(string name)
         {
-            Type type = Type.GetType(name) ?? typeof(GameObject).Assembly.GetType(name);
-            if (type == null)
+            foreach (System.Reflection.Assembly assembly in new[] { typeof(CSToLuaInterManager).Assembly, typeof(GameObject).Assembly })
             {
-                throw new ArgumentException("no type named " + name);
+                foreach (Type type in assembly.GetTypes())
+                {
+                    if (typeof(Component).IsAssignableFrom(type) && (type.Name == name || type.FullName == name))
+                    {
+                        return type;
+                    }
+                }
             }
-            return type;
+            throw new ArgumentException("no type named " + name);
         }
     }
 }
