@@ -3,20 +3,11 @@ using System.Reflection;
 using System.Threading;
 using Resource;
 using Soldevio.Core;
-using Soldevio.SDK;
 using UnityEngine;
 using Xunit;
 
 public class FilterWordTests
 {
-    /// <summary>The device's SDK answering a keyboard height.</summary>
-    private class KeyboardSdk : JhSDKInterface
-    {
-        public override void SDKCall(string method, string param = null) { }
-        public override string SDKCallWithReturn(string method, string param = null) { return method == "getKeyboardHeight" ? "{\"height\":667}" : ""; }
-        public override bool IsEnoughFreeDisk(long bytes) { return true; }
-    }
-
     private static KeyWordTreeB Trie(params string[] words)
     {
         KeyWordTreeB root = new KeyWordTreeB();
@@ -89,10 +80,10 @@ public class FilterWordTests
     [Fact]
     public void KeyBoardHeightIsTheShareOfTheScreenAboveTheKeyboard()
     {
-        using (new GameEnv())
+        using (new GameEnv("Android"))
         {
-            GameEnv.SetStatic(typeof(JhSDKInterface), "_instance", new KeyboardSdk());
-            Assert.Equal((Screen.height - 667f) / Screen.height, KeyWordTools.Instance.GetKeyBoardHeight());
+            System.Environment.SetEnvironmentVariable("GAME_DEVICE_getKeyboardHeight", "{\"height\":720}");
+            Assert.Equal((Screen.height - 720f) / Screen.height, KeyWordTools.Instance.GetKeyBoardHeight());
         }
     }
 

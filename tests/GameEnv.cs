@@ -9,7 +9,7 @@ using UnityEngine;
 
 /// <summary>
 /// Gives each test a fresh game: an empty scene, its own persistent folder and preferences, the PC
-/// platform, the singletons dropped, and the log collected.
+/// platform, no device answers, the singletons dropped, and the log collected.
 /// </summary>
 public class GameEnv : IDisposable
 {
@@ -25,6 +25,10 @@ public class GameEnv : IDisposable
         Environment.SetEnvironmentVariable("GAME_PLATFORM", platform);
         Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", persistentPath);
         Environment.SetEnvironmentVariable("GAME_PREFS_FILE", null);
+        foreach (string name in Environment.GetEnvironmentVariables().Keys)
+        {
+            if (name.StartsWith("GAME_DEVICE_")) Environment.SetEnvironmentVariable(name, null);
+        }
         // Named hosts a test does not serve meet a closed loopback port, never the outside network.
         Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:1/");
         ResetStatics();

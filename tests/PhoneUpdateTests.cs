@@ -77,15 +77,16 @@ public class PhoneUpdateTests
     }
 
     [Fact]
-    public void FirstAndroidStartUnpacksAndDownloadsTheChangedFilesThenASecondStartUpdatesNothing()
+    public void FirstAndroidStartUnpacksAndDownloadsTheChangedFilesThenASecondStartUpdatesNothingAndAThirdWithoutFreeSpaceAlerts()
     {
+        string version = "1:2:1";
         byte[] a = Bytes("file a"), b = Bytes("zipped file b");
         MemoryStream zipped = new MemoryStream();
         zipped.Write(new byte[] { 0x78, 0x9C }, 0, 2);
         using (DeflateStream d = new DeflateStream(zipped, CompressionMode.Compress, true)) d.Write(b, 0, b.Length);
         byte[] zb = zipped.ToArray(), list = AssetList("1:2:1", Info("data/a", a), Info("data/b", zb, UpdateFileTag.IsZip));
         using (GameEnv env = new GameEnv("Android"))
-        using (LoopbackServer server = Cdn(n => n == "version.txt" ? Bytes("1:2:1") : n == "assetlist" ? list : n == "data/a" ? a : n == "data/b" ? zb : null))
+        using (LoopbackServer server = Cdn(n => n == "version.txt" ? Bytes(version) : n == "assetlist" ? list : n == "data/a" ? a : n == "data/b" ? zb : null))
         {
             Start(env);
             Assert.True(env.Logged("first load game!"));
@@ -101,6 +102,20 @@ public class PhoneUpdateTests
             Assert.False(env.Logged("first load game!"));
             Assert.Equal(1, server.Count("/Android/assetlist"));
             Assert.Equal(1, UpdateManager.Instance.GetResLocation("data/a"));
+
+            // The device answers no free space for the next release's download.
+            Environment.SetEnvironmentVariable("GAME_DEVICE_getFreeDiskSpace", "0");
+            version = "1:3:1";
+            list = AssetList(version, Info("data/a", a), Info("data/b", zb, UpdateFileTag.IsZip), Info("data/c", a));
+            env.Restart();
+            Program.CreateScene();
+            Assert.True(Engine.RunUntil(() => GameObject.Find("ObjAlert") != null));
+            Assert.Equal(AppConfig.strTipsNoFreeSpace, Text("ObjAlert/Txt"));
+            Assert.Null(GameObject.Find("BtnLeft"));
+            GameObject.Find("BtnRight").GetComponent<UIButton>().OnClick();
+            Assert.True(Engine.quitRequested);
+            Assert.Equal(0, server.Count("/Android/data/c"));
+            Assert.False(env.Logged("----StartGame----"));
         }
     }
 

@@ -1,5 +1,6 @@
-// Plain stand-in for the device's Java bridge (AndroidJavaClass, AndroidJavaObject): calls are logged and
-// answered with empty values; the device itself is not rebuilt.
+// Plain stand-in for the device's Java bridge (AndroidJavaClass, AndroidJavaObject): calls are logged; a
+// call answering a string answers with the setting (environment variable) GAME_DEVICE_<method name> when it
+// is set, else "", and other answers are empty values; the device itself is not rebuilt.
 using System;
 
 namespace UnityEngine
@@ -21,7 +22,8 @@ namespace UnityEngine
         public T Call<T>(string methodName, params object[] args)
         {
             Call(methodName, args);
-            return Empty<T>();
+            string answer = Environment.GetEnvironmentVariable("GAME_DEVICE_" + methodName);
+            return typeof(T) == typeof(string) && answer != null ? (T)(object)answer : Empty<T>();
         }
 
         public T GetStatic<T>(string fieldName)
