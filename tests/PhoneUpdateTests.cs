@@ -38,12 +38,12 @@ public class PhoneUpdateTests
         return dic;
     }
 
-    /// <summary>The asset list bundle: versions "app:res:lua" and the files (those under luabytes/ are Lua).</summary>
+    /// <summary>The asset list bundle: versions "app:res:lua" and the files (those tagged IsLua in the Lua list).</summary>
     private static byte[] AssetList(string version, params UpdateFileInfo[] files)
     {
         string[] v = version.Split(':');
         UpdateFileInfoDic dic = new UpdateFileInfoDic { strAppVersion = v[0], strResVersion = v[1], strCodeVersion = v[2] };
-        foreach (UpdateFileInfo f in files) (f.name.StartsWith("luabytes/") ? dic.dicLuaInfo : dic.dicResInfo)[f.name] = f;
+        foreach (UpdateFileInfo f in files) (f.isLua ? dic.dicLuaInfo : dic.dicResInfo)[f.name] = f;
         return GameEnv.Bundle("assetlist.bytes", UpdateUtils.SerializeToBytes(dic));
     }
 
