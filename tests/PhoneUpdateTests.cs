@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using Resource;
@@ -10,6 +12,12 @@ using Xunit;
 
 public class PhoneUpdateTests
 {
+    [DllImport("libc")]
+    private static extern int mkdir(byte[] path, int mode);
+
+    [DllImport("libc")]
+    private static extern int rmdir(byte[] path);
+
     private static byte[] Bytes(string text)
     {
         return Encoding.UTF8.GetBytes(text);
@@ -79,7 +87,8 @@ public class PhoneUpdateTests
     [Fact]
     public void FirstAndroidStartUnpacksAndDownloadsTheChangedFilesThenASecondStartUpdatesNothingAndAThirdWithoutFreeSpaceAlerts()
     {
-        string version = "1:2:1";
+        // A two-part version, app and resources.
+        string version = "1:2";
         byte[] a = Bytes("file a"), b = Bytes("zipped file b");
         MemoryStream zipped = new MemoryStream();
         zipped.Write(new byte[] { 0x78, 0x9C }, 0, 2);
@@ -88,12 +97,16 @@ public class PhoneUpdateTests
         using (GameEnv env = new GameEnv("Android"))
         using (LoopbackServer server = Cdn(n => n == "version.txt" ? Bytes(version) : n == "assetlist" ? list : n == "data/a" ? a : n == "data/b" ? zb : null))
         {
+            // A folder left in the cache under a GBK name, which the unpacking cannot delete by its decoded name.
+            byte[] gbk = Encoding.UTF8.GetBytes(Application.persistentDataPath + "/").Concat(new byte[] { 0xD7, 0xCA, 0xD4, 0xB4, 0 }).ToArray();
+            Assert.Equal(0, mkdir(gbk, 493));
             Start(env);
+            rmdir(gbk);
             Assert.True(env.Logged("first load game!"));
             Assert.Equal(File.ReadAllBytes(Application.dataPath + "/Lua/Main.lua"), Read(env, "luabytes/Main"));
             Assert.Equal(a, Read(env, "data/a"));
             Assert.Equal(b, Read(env, "data/b"));
-            Assert.Equal(Bytes("1:2:1"), Read(env, "version.txt"));
+            Assert.Equal(Bytes(version), Read(env, "version.txt"));
             Assert.Equal("2", Cached(env).strResVersion);
             Assert.Equal(UpdateFileTag.IsZip | UpdateFileTag.InLocalPath, Cached(env).dicResInfo["data/b"].location);
 
@@ -102,6 +115,13 @@ public class PhoneUpdateTests
             Assert.False(env.Logged("first load game!"));
             Assert.Equal(1, server.Count("/Android/assetlist"));
             Assert.Equal(1, UpdateManager.Instance.GetResLocation("data/a"));
+
+            // A downloaded file gone from the cache is fetched again.
+            File.Delete(env.persistentPath + "/data/a");
+            env.Restart();
+            Start(env);
+            Assert.Equal(a, Read(env, "data/a"));
+            Assert.Equal(2, server.Count("/Android/data/a"));
 
             // The device answers no free space for the next release's download.
             Environment.SetEnvironmentVariable("GAME_DEVICE_getFreeDiskSpace", "0");

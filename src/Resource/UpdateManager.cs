@@ -355,7 +355,7 @@ namespace Resource
                         cacheResLoader.Unload();
                         cacheResLoader = null;
                         string[] arrCacheVersions = strCacheVersion.Split(':');
-                        strCacheVersion = string.Format("{0}:{1}:{2}:", arrCacheVersions[0], hasResChange ? "1" : arrCacheVersions[1], hasCodeChange ? "1" : arrCacheVersions[2]);
+                        strCacheVersion = string.Format("{0}:{1}:{2}:", arrCacheVersions[0], hasResChange ? "1" : arrCacheVersions[1], hasCodeChange ? "1" : arrCacheVersions.Length > 2 ? arrCacheVersions[2] : string.Empty);
 
                         WaitForFileWrite writeWait = new WaitForFileWrite(ResourcePath.GetDecompressFilePath(versionFileName), strCacheVersion);
                         yield return writeWait;

@@ -22,9 +22,14 @@ namespace Resource
             Thread mThread = new Thread(
                 delegate (object obj)
                 {
-                    // There is no try/catch here; if the delete throws, notComplete is never
-                    // cleared and the waiter blocks forever.
-                    UpdateUtils.DeleteAllFile(path, false);
+                    try
+                    {
+                        UpdateUtils.DeleteAllFile(path, false);
+                    }
+                    catch (System.Exception ex)
+                    {
+                        error = ex.ToString();
+                    }
 
                     notComplete = false;
                 }
