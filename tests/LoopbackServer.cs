@@ -74,7 +74,11 @@ public class LoopbackServer : IDisposable
                 }
                 byte[] body = answer(path);
                 string status = body == null ? "404 Not Found" : from > 0 ? "206 Partial Content" : "200 OK";
-                body = body ?? new byte[0];
+                if (body == null)
+                {
+                    body = new byte[0];
+                    from = 0;
+                }
                 byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Length: " + (body.Length - from) + "\r\nConnection: close\r\n\r\n");
                 stream.Write(head, 0, head.Length);
                 if (line[0] != "HEAD") stream.Write(body, from, body.Length - from);

@@ -334,8 +334,11 @@ public class PhoneUpdateTests
     public void NewAppVersionPromptsAndTheLeftButtonOpensTheStoreOrResumesThePackageDownload()
     {
         byte[] apk = Bytes("the new app package");
+        // The package host (HEAD then GET each try) fails the first GET and ends the second at 12 bytes.
+        int calls = 0;
+        Func<byte[]> package = () => { int call = Interlocked.Increment(ref calls); return call == 2 ? null : call == 4 ? apk.Take(12).ToArray() : apk; };
         using (GameEnv env = new GameEnv("Android"))
-        using (LoopbackServer server = Cdn(n => n == "version.txt" ? Bytes("2:1:1") : n == "/game.apk" ? apk : null))
+        using (LoopbackServer server = Cdn(n => n == "version.txt" ? Bytes("2:1:1") : n == "/game.apk" ? package() : null))
         {
             Program.CreateScene();
             Assert.True(Engine.RunUntil(() => GameObject.Find("ObjAlert") != null));
@@ -344,11 +347,15 @@ public class PhoneUpdateTests
             left.OnClick();
             Assert.Equal(server.url + "/game.apk", Engine.openedURL);
 
-            string package = "game" + UpdateParmsData.strAppVersion + ".apk";
-            File.WriteAllBytes(env.persistentPath + "/" + package + ".temp", Bytes("the new"));
+            string name = "game" + UpdateParmsData.strAppVersion + ".apk";
+            File.WriteAllBytes(env.persistentPath + "/" + name + ".temp", Bytes("the new"));
             AppConfig.updateAppType = AppConfig.UpdateAppType.DownApp;
             try
             {
+                left.OnClick();
+                Assert.True(Engine.RunUntil(() => new FileInfo(env.persistentPath + "/" + name + ".temp").Length == 12));
+                Assert.Equal(4, calls);
+                Assert.False(env.Logged("installApk"));
                 left.OnClick();
             }
             finally
@@ -356,8 +363,9 @@ public class PhoneUpdateTests
                 AppConfig.updateAppType = AppConfig.UpdateAppType.GotoStore;
             }
             Assert.True(Engine.RunUntil(() => env.Logged("installApk")));
-            Assert.Equal(apk, Read(env, package));
-            Assert.Equal(1, server.Count("GET /game.apk 7"));
+            Assert.Equal(apk, Read(env, name));
+            Assert.Equal(2, server.Count("GET /game.apk 7"));
+            Assert.Equal(1, server.Count("GET /game.apk 12"));
             Engine.RunFrames(2);
             Assert.Equal(AppConfig.strTipsDownAppEnd, Text("BarLabel"));
         }

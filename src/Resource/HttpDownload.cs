@@ -51,7 +51,14 @@ namespace Resource
                     {
                         Thread.Sleep(500);
                         OnDispose();
-                        DownFile();
+                        try
+                        {
+                            DownFile();
+                        }
+                        catch
+                        {
+                            OnDispose();
+                        }
                     }
                 }
             });
@@ -99,11 +106,10 @@ namespace Resource
             }
 
             var total = GetLength(url);
-            if (total == -1)
+            while (total == -1)
             {
                 Thread.Sleep(1000);
-                DownFile();
-                return;
+                total = GetLength(url);
             }
             totalLength = total;
 
@@ -138,6 +144,10 @@ namespace Resource
                         fileLength += nReadSize;
                         progress = (float)fileLength / (float)totalLength;
                     }
+                    else
+                    {
+                        throw new IOException("download ended at " + fileLength + " of " + totalLength + " bytes");
+                    }
                 }
                 ns.Close();
                 ns.Dispose();
@@ -161,8 +171,7 @@ namespace Resource
         {
             if (this.request != null)
             {
-                request.GetResponse().GetResponseStream().Close();
-                request.GetResponse().GetResponseStream().Dispose();
+                request.Abort();
                 request = null;
             }
             if (this.fs != null)
