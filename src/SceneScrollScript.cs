@@ -168,8 +168,10 @@ public class SceneScrollScript : MonoBehaviour
 
     void Awake()
     {
-        // Sample window is about one second of frames, e.g. 60 at a 1/60 s frame time.
-        m_intSampleCount=(int)(1.0f/RealTime.deltaTime);
+        // Sample window is about one second of frames, e.g. 60 at a 1/60 s frame time; a first
+        // frame with no time or a slow one keeps the default 10.
+        if(0<RealTime.deltaTime)
+            m_intSampleCount=Mathf.Max(m_intSampleCount,(int)(1.0f/RealTime.deltaTime));
         OnResetSize();
         mRoot = NGUITools.FindInParents<UIRoot>(gameObject);
 
@@ -406,8 +408,7 @@ public class SceneScrollScript : MonoBehaviour
 
     /// <summary>
     /// Content larger than the 750x1334 reference can scroll by the overflow. E.g. width 1000,
-    /// centre pivot: range -125 to 125. Left, Top, Right and Bottom all use 1, putting the whole
-    /// overflow on one side.
+    /// centre pivot: range -125 to 125; Left: -250 to 0; Right: 0 to 250.
     /// </summary>
     void OnResetSize()
     {
@@ -422,7 +423,7 @@ public class SceneScrollScript : MonoBehaviour
             break;
         case Pivot.Right:
         case Pivot.Bottom:
-            moveAmount=1.0f;
+            moveAmount=0;
             break;
         case Pivot.Center:
             moveAmount = 0.5f;

@@ -125,7 +125,7 @@ public class SceneTests
             {
                 s.pivot = p;
                 s.ResetSize(1000, 0);
-                float low = p == SceneScrollScript.Pivot.Center ? -125 : -250;
+                float low = p == SceneScrollScript.Pivot.Center ? -125 : p == SceneScrollScript.Pivot.Right || p == SceneScrollScript.Pivot.Bottom ? 0 : -250;
                 Assert.Equal(new[] { low, low + 250 }, new[] { clamp(-999), clamp(999) });
             }
             s.pivot = SceneScrollScript.Pivot.Left;
@@ -143,7 +143,7 @@ public class SceneTests
             {
                 s.pivot = p;
                 s.ResetSize(0, 1534);
-                float high = p == SceneScrollScript.Pivot.Center ? 100 : 200;
+                float high = p == SceneScrollScript.Pivot.Center ? 100 : p == SceneScrollScript.Pivot.Right || p == SceneScrollScript.Pivot.Bottom ? 0 : 200;
                 Assert.Equal(new[] { high - 200, high }, new[] { clamp(-999), clamp(999) });
                 Assert.Equal(0, s.position.x);
             }
