@@ -80,8 +80,14 @@ namespace Soldevio.Core
 				LuaFunction func = tb.GetLuaFunction("OnResToStringOver");
 				if(null!=func)
 				{
-					func.Call(content,bytes);
-					func.Dispose();
+					try
+					{
+						func.Call(content,bytes);
+					}
+					finally
+					{
+						func.Dispose();
+					}
 				}
 			}
 		}
@@ -106,10 +112,16 @@ namespace Soldevio.Core
 					LuaFunction func = tb.GetLuaFunction(method);
 					if(null!=func)
 					{
-						func.Call(args);
-						// The function reference is fetched and disposed on every call, so none is
-						// held between callbacks.
-						func.Dispose();
+						try
+						{
+							func.Call(args);
+						}
+						finally
+						{
+							// The function reference is fetched and disposed on every call, so none is
+							// held between callbacks.
+							func.Dispose();
+						}
 					}
 				}
             }

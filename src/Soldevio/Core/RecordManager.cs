@@ -126,10 +126,10 @@ namespace Soldevio.Core
 				FileInfo fi=new FileInfo(path);
 				// fileName is appended to the record directory as given. Create truncates any
 				// existing file.
-				Stream stream = fi.Create();
-				stream.Write(bytes, 0,bytes.Length);
-				stream.Close();
-				stream.Dispose();
+				using (Stream stream = fi.Create())
+				{
+					stream.Write(bytes, 0,bytes.Length);
+				}
 			}
 			catch(Exception e)
 			{

@@ -147,10 +147,16 @@ namespace Soldevio.SDK
                     if( null != function ){
                         // The call is synchronous, so an error raised in the Lua handler surfaces
                         // in this callback.
-                        function.Call<string>( parms );
-                        // The function handle is looked up anew and released on every call, and no
-                        // reference is held between callbacks.
-                        function.Dispose();
+                        try
+                        {
+                            function.Call<string>( parms );
+                        }
+                        finally
+                        {
+                            // The function handle is looked up anew and released on every call, and no
+                            // reference is held between callbacks.
+                            function.Dispose();
+                        }
                     }
                 }
             }
