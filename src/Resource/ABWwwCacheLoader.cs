@@ -103,7 +103,9 @@ namespace Resource
                             break;
                     }
                 }
-                this.www = WWW.LoadFromCacheOrDownload(path,1);
+                int version;
+                int.TryParse(UpdateParmsData.strResVersion, out version);
+                this.www = WWW.LoadFromCacheOrDownload(path, version);
                 yield return this.www;
                 if (this.www.error != null)
                 {
@@ -131,6 +133,12 @@ namespace Resource
                 this.www = null;
                 this.m_loadState = LoadState.None;
                 return true;
+            }
+            else if (null == this.m_bundle && null != this.www)
+            {
+                this.www.Dispose();
+                this.www = null;
+                this.m_loadState = LoadState.None;
             }
             else
             {

@@ -179,6 +179,12 @@ namespace Resource
                 this.m_loadState = LoadState.None;
                 return true;
             }
+            else if (null == this.m_bundle && null != this.www)
+            {
+                this.www.Dispose();
+                this.www = null;
+                this.m_loadState = LoadState.None;
+            }
             else
             {
                 this.m_isCache = false;

@@ -75,6 +75,7 @@ namespace Resource
             m_intTotalCount = listDown.Count;
             m_intCurDownCount = 0;
             m_lgAutoSaveLength = 0;
+            notComplete = 0 < m_intTotalCount;
 
             UpdateFileInfo file;
             // Starts at most intMultiCount (8) downloads at once; each finished Load starts the

@@ -113,11 +113,11 @@ public static class UpdateUtils
 		{
 			System.IO.File.Delete(path);
 		}
-		FileStream fs = new FileStream(path, System.IO.FileMode.Create);
-		fs.Write(bytes, 0, bytes.Length);
-		fs.Flush();
-		fs.Close();
-        fs.Dispose();
+		using (FileStream fs = new FileStream(path, System.IO.FileMode.Create))
+		{
+			fs.Write(bytes, 0, bytes.Length);
+			fs.Flush();
+		}
 	}
 
     public static bool UnSerialzeToT<T>(byte[] buffer, ref T tObj)

@@ -237,6 +237,8 @@ namespace Resource
                 yield return writeWait;
                 if (!string.IsNullOrEmpty(writeWait.error))
                 {
+                    onDownEnd(0);
+                    yield break;
                 }
 
                 yield return base.StartCoroutine(InitAssetMd5Info());
@@ -365,6 +367,7 @@ namespace Resource
                     }
                     else
                     {
+                        cacheResLoader.Unload();
                         Debug.Log("local file has not change!");
                     }
                     if (Time.realtimeSinceStartup - t1 > 3)
@@ -374,7 +377,7 @@ namespace Resource
                 }
                 else
                 {
-
+                    cacheResLoader.Unload();
                     float t3 = Time.realtimeSinceStartup;
                     ABWwwLoader streamMd5Loader = new ABWwwLoader(assetListFileName, false, true);
                     yield return base.StartCoroutine(streamMd5Loader.LoadAsync(null, 0));
@@ -534,11 +537,13 @@ namespace Resource
             if (null == byteMd5Local)
             {
                 Debug.Log("load local assetList fail! 1");
+                cacheMd5Loader.Unload();
                 yield break;
             }
             if (byteMd5Local.Length == 0)
             {
                 Debug.Log("load local assetList fail! 2");
+                cacheMd5Loader.Unload();
                 yield break;
             }
             Debug.Log("Read local Md5 list!, bytes length:" + byteMd5Local.Length);
@@ -552,12 +557,14 @@ namespace Resource
             {
                 m_updateStateMVo.m_updateState = UpdateState.UpdateFailed;
                 Debug.Log("load server assetList fail! 1:" + ResourcePath.GetServerFilePath(assetListFileName));
+                serverMd5Loder.Unload();
                 yield break;
             }
             if (objTxtServer.bytes.Length == 0)
             {
                 m_updateStateMVo.m_updateState = UpdateState.UpdateFailed;
                 Debug.Log("load server assetList fail! 2:" + ResourcePath.GetServerFilePath(assetListFileName));
+                serverMd5Loder.Unload();
                 yield break;
             }
             Debug.Log("Read server Md5 list!, bytes length:" + objTxtServer.bytes.Length);
@@ -667,6 +674,7 @@ namespace Resource
             if (!string.IsNullOrEmpty(writeWaitVes.error))
             {
                 Debug.Log("write assetlist failed!2");
+                hasFailLoad = true;
             }
 
             if (!hasFailLoad)

@@ -43,12 +43,11 @@ namespace Resource
                             File.Delete(path);
                         }
 
-                        FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite);
-                        fileStream.Write(buffer, 0, buffer.Length);
-                        fileStream.Flush();
-                        fileStream.Close();
-                        fileStream.Dispose();
-                        fileStream = null;
+                        using (FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite))
+                        {
+                            fileStream.Write(buffer, 0, buffer.Length);
+                            fileStream.Flush();
+                        }
                     }
                     catch (System.Exception ex)
                     {
@@ -87,12 +86,11 @@ namespace Resource
                             count = data.Length;
                         }
 
-                        FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite);
-                        fileStream.Write(data, 0, count);
-                        fileStream.Flush();
-                        fileStream.Close();
-                        fileStream.Dispose();
-                        fileStream = null;
+                        using (FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite))
+                        {
+                            fileStream.Write(data, 0, count);
+                            fileStream.Flush();
+                        }
                     }
                     catch (System.Exception ex)
                     {

@@ -226,6 +226,7 @@ namespace Resource
             catch
             {
                 Debug.LogError("back cdn parms error:" + cdnW.text);
+                cdnW.Dispose();
                 yield break;
             }
             cdnW.Dispose();
