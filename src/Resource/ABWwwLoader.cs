@@ -179,7 +179,7 @@ namespace Resource
                 this.m_loadState = LoadState.None;
                 return true;
             }
-            else if (null == this.m_bundle && null != this.www)
+            else if (null == this.m_bundle && LoadState.Loaded == this.m_loadState)
             {
                 this.www.Dispose();
                 this.www = null;
