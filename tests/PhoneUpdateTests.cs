@@ -85,7 +85,7 @@ public class PhoneUpdateTests
     }
 
     [Fact]
-    public void FirstAndroidStartUnpacksAndDownloadsTheChangedFilesThenASecondStartUpdatesNothingAndAThirdWithoutFreeSpaceAlerts()
+    public void FirstAndroidStartUnpacksAndDownloadsTheChangedFilesThenASecondStartUpdatesNothingAThirdRefetchesAMissingFileAndAFourthWithoutFreeSpaceAlerts()
     {
         // A two-part version, app and resources.
         string version = "1:2";
