@@ -52,8 +52,8 @@ public class Soldevio_Core_CSToLuaInterManagerWrap
 		{
 			// Only a call with no arguments is accepted. Any extra value, even nil, ends in the
 			// Lua error below.
-			int num = LuaDLL.lua_gettop(L);
-			if (num == 0)
+			int count = LuaDLL.lua_gettop(L);
+			if (count == 0)
 			{
 				CSToLuaInterManager o = new CSToLuaInterManager();
 				ToLua.PushObject(L, o);
@@ -74,12 +74,12 @@ public class Soldevio_Core_CSToLuaInterManagerWrap
 	{
 		try
 		{
-			int num = LuaDLL.lua_gettop(L);
+			int count = LuaDLL.lua_gettop(L);
 			// A missing first argument is read as nil rather than raising an error.
 			object obj = ToLua.ToVarObject(L, 1);
-			// Everything from position 2 on is packed into the params array, num - 1 values in
+			// Everything from position 2 on is packed into the params array, count - 1 values in
 			// all. A call with only one argument gives an empty array.
-			object[] array = ToLua.ToParamsObject(L, 2, num - 1);
+			object[] array = ToLua.ToParamsObject(L, 2, count - 1);
 			CSToLuaInterManager.PrintType(obj, array);
 			return 0;
 		}
@@ -95,9 +95,9 @@ public class Soldevio_Core_CSToLuaInterManagerWrap
 		try
 		{
 			ToLua.CheckArgsCount(L, 1);
-			string md = ToLua.CheckString(L, 1);
-			string mD = CSToLuaInterManager.GetMD5(md);
-			LuaDLL.lua_pushstring(L, mD);
+			string str = ToLua.CheckString(L, 1);
+			string o = CSToLuaInterManager.GetMD5(str);
+			LuaDLL.lua_pushstring(L, o);
 			return 1;
 		}
 		catch (Exception e)
@@ -173,7 +173,7 @@ public class Soldevio_Core_CSToLuaInterManagerWrap
 			// The quotient comes back as a float and is widened to double only after that.
 			// Integers above 2^24 are no longer exact; 16777217 / 1 arrives as 16777216.
 			float o = CSToLuaInterManager.LongDiv(a, b);
-			LuaDLL.lua_pushnumber(L, (double)o);
+			LuaDLL.lua_pushnumber(L, o);
 			return 1;
 		}
 		catch (Exception e)
@@ -193,7 +193,7 @@ public class Soldevio_Core_CSToLuaInterManagerWrap
 			// Same float narrowing as LongDiv, so a floored result can still lose precision once
 			// it passes 2^24.
 			float o = CSToLuaInterManager.LongDivFloor(a, b);
-			LuaDLL.lua_pushnumber(L, (double)o);
+			LuaDLL.lua_pushnumber(L, o);
 			return 1;
 		}
 		catch (Exception e)
@@ -298,10 +298,10 @@ public class Soldevio_Core_CSToLuaInterManagerWrap
 	{
 		try
 		{
-			int num = LuaDLL.lua_gettop(L);
+			int count = LuaDLL.lua_gettop(L);
 			// CheckTypes starting at index 1 checks both arguments. UIButton is tried before
 			// GameObject, so a button value always takes the first overload.
-			if (num == 2 && TypeChecker.CheckTypes<UIButton, EventDelegate.Callback>(L, 1))
+			if (count == 2 && TypeChecker.CheckTypes<UIButton, EventDelegate.Callback>(L, 1))
 			{
 				UIButton btn = (UIButton)ToLua.ToObject(L, 1);
 				EventDelegate.Callback call = (EventDelegate.Callback)ToLua.ToObject(L, 2);
@@ -309,11 +309,11 @@ public class Soldevio_Core_CSToLuaInterManagerWrap
 				return 0;
 			}
 			// Reached only when the first argument is not a UIButton but is a GameObject.
-			if (num == 2 && TypeChecker.CheckTypes<UnityEngine.GameObject, EventDelegate.Callback>(L, 1))
+			if (count == 2 && TypeChecker.CheckTypes<UnityEngine.GameObject, EventDelegate.Callback>(L, 1))
 			{
 				UnityEngine.GameObject go = (UnityEngine.GameObject)ToLua.ToObject(L, 1);
-				EventDelegate.Callback call2 = (EventDelegate.Callback)ToLua.ToObject(L, 2);
-				CSToLuaInterManager.AddButtonClick(go, call2);
+				EventDelegate.Callback call = (EventDelegate.Callback)ToLua.ToObject(L, 2);
+				CSToLuaInterManager.AddButtonClick(go, call);
 				return 0;
 			}
 			return LuaDLL.luaL_throw(L, "invalid arguments to method: Soldevio.Core.CSToLuaInterManager.AddButtonClick");
@@ -329,23 +329,23 @@ public class Soldevio_Core_CSToLuaInterManagerWrap
 	{
 		try
 		{
-			int num = LuaDLL.lua_gettop(L);
-			if (num == 2)
+			int count = LuaDLL.lua_gettop(L);
+			if (count == 2)
 			{
 				// With two arguments, onlyCallable defaults to true. The three-argument form below
 				// lets Lua pass it explicitly.
 				List<EventDelegate> list = (List<EventDelegate>)ToLua.CheckObject(L, 1, typeof(List<EventDelegate>));
 				// CheckDelegate accepts a Lua function and wraps it as the NGUI callback type.
-				EventDelegate.Callback call = (EventDelegate.Callback)(object)ToLua.CheckDelegate<EventDelegate.Callback>(L, 2);
+				EventDelegate.Callback call = (EventDelegate.Callback)ToLua.CheckDelegate<EventDelegate.Callback>(L, 2);
 				CSToLuaInterManager.SetEventDelegate(list, call, true);
 				return 0;
 			}
-			if (num == 3)
+			if (count == 3)
 			{
-				List<EventDelegate> list2 = (List<EventDelegate>)ToLua.CheckObject(L, 1, typeof(List<EventDelegate>));
-				EventDelegate.Callback call2 = (EventDelegate.Callback)(object)ToLua.CheckDelegate<EventDelegate.Callback>(L, 2);
+				List<EventDelegate> list = (List<EventDelegate>)ToLua.CheckObject(L, 1, typeof(List<EventDelegate>));
+				EventDelegate.Callback call = (EventDelegate.Callback)ToLua.CheckDelegate<EventDelegate.Callback>(L, 2);
 				bool onlyCallable = LuaDLL.luaL_checkboolean(L, 3);
-				CSToLuaInterManager.SetEventDelegate(list2, call2, onlyCallable);
+				CSToLuaInterManager.SetEventDelegate(list, call, onlyCallable);
 				return 0;
 			}
 			return LuaDLL.luaL_throw(L, "invalid arguments to method: Soldevio.Core.CSToLuaInterManager.SetEventDelegate");
@@ -361,22 +361,22 @@ public class Soldevio_Core_CSToLuaInterManagerWrap
 	{
 		try
 		{
-			int num = LuaDLL.lua_gettop(L);
-			if (num == 2)
+			int count = LuaDLL.lua_gettop(L);
+			if (count == 2)
 			{
-				UnityEngine.GameObject f = (UnityEngine.GameObject)ToLua.CheckObject(L, 1, typeof(UnityEngine.GameObject));
+				UnityEngine.GameObject go = (UnityEngine.GameObject)ToLua.CheckObject(L, 1, typeof(UnityEngine.GameObject));
 				UnityEngine.GameObject parent = (UnityEngine.GameObject)ToLua.CheckObject(L, 2, typeof(UnityEngine.GameObject));
 				// With two arguments, worldPositionStays is fixed to true. Only the three-argument
 				// form can pass false.
-				CSToLuaInterManager.SetGameObjectParent(f, parent, true);
+				CSToLuaInterManager.SetGameObjectParent(go, parent, true);
 				return 0;
 			}
-			if (num == 3)
+			if (count == 3)
 			{
-				UnityEngine.GameObject f2 = (UnityEngine.GameObject)ToLua.CheckObject(L, 1, typeof(UnityEngine.GameObject));
-				UnityEngine.GameObject parent2 = (UnityEngine.GameObject)ToLua.CheckObject(L, 2, typeof(UnityEngine.GameObject));
+				UnityEngine.GameObject go = (UnityEngine.GameObject)ToLua.CheckObject(L, 1, typeof(UnityEngine.GameObject));
+				UnityEngine.GameObject parent = (UnityEngine.GameObject)ToLua.CheckObject(L, 2, typeof(UnityEngine.GameObject));
 				bool worldPositionStays = LuaDLL.luaL_checkboolean(L, 3);
-				CSToLuaInterManager.SetGameObjectParent(f2, parent2, worldPositionStays);
+				CSToLuaInterManager.SetGameObjectParent(go, parent, worldPositionStays);
 				return 0;
 			}
 			return LuaDLL.luaL_throw(L, "invalid arguments to method: Soldevio.Core.CSToLuaInterManager.SetGameObjectParent");
@@ -410,10 +410,10 @@ public class Soldevio_Core_CSToLuaInterManagerWrap
 	{
 		try
 		{
-			int num = LuaDLL.lua_gettop(L);
+			int count = LuaDLL.lua_gettop(L);
 			// The GameObject overload is tried first. A Transform only reaches the second branch,
 			// and both forms need a string name.
-			if (num == 2 && TypeChecker.CheckTypes<UnityEngine.GameObject, string>(L, 1))
+			if (count == 2 && TypeChecker.CheckTypes<UnityEngine.GameObject, string>(L, 1))
 			{
 				UnityEngine.GameObject go = (UnityEngine.GameObject)ToLua.ToObject(L, 1);
 				string childName = ToLua.ToString(L, 2);
@@ -423,12 +423,12 @@ public class Soldevio_Core_CSToLuaInterManagerWrap
 				ToLua.PushSealed(L, child);
 				return 1;
 			}
-			if (num == 2 && TypeChecker.CheckTypes<UnityEngine.Transform, string>(L, 1))
+			if (count == 2 && TypeChecker.CheckTypes<UnityEngine.Transform, string>(L, 1))
 			{
 				UnityEngine.Transform transform = (UnityEngine.Transform)ToLua.ToObject(L, 1);
-				string childName2 = ToLua.ToString(L, 2);
-				UnityEngine.GameObject child2 = CSToLuaInterManager.GetChild(transform, childName2);
-				ToLua.PushSealed(L, child2);
+				string childName = ToLua.ToString(L, 2);
+				UnityEngine.GameObject child = CSToLuaInterManager.GetChild(transform, childName);
+				ToLua.PushSealed(L, child);
 				return 1;
 			}
 			return LuaDLL.luaL_throw(L, "invalid arguments to method: Soldevio.Core.CSToLuaInterManager.GetChild");
@@ -444,25 +444,25 @@ public class Soldevio_Core_CSToLuaInterManagerWrap
 	{
 		try
 		{
-			int num = LuaDLL.lua_gettop(L);
+			int count = LuaDLL.lua_gettop(L);
 			// Only the second argument decides the overload. A Type object is tried before a
 			// type-name string, and the GameObject in position 1 is checked afterward, raising a
 			// Lua error if it is wrong.
-			if (num == 2 && TypeChecker.CheckTypes<Type>(L, 2))
+			if (count == 2 && TypeChecker.CheckTypes<Type>(L, 2))
 			{
 				UnityEngine.GameObject obj = (UnityEngine.GameObject)ToLua.CheckObject(L, 1, typeof(UnityEngine.GameObject));
 				Type type = (Type)ToLua.ToObject(L, 2);
-				UnityEngine.Component obj2 = CSToLuaInterManager.AddComponent(obj, type);
+				UnityEngine.Component o = CSToLuaInterManager.AddComponent(obj, type);
 				// The component goes back through the general Push so Lua sees its concrete type.
-				ToLua.Push(L, obj2);
+				ToLua.Push(L, o);
 				return 1;
 			}
-			if (num == 2 && TypeChecker.CheckTypes<string>(L, 2))
+			if (count == 2 && TypeChecker.CheckTypes<string>(L, 2))
 			{
-				UnityEngine.GameObject obj3 = (UnityEngine.GameObject)ToLua.CheckObject(L, 1, typeof(UnityEngine.GameObject));
-				string type2 = ToLua.ToString(L, 2);
-				UnityEngine.Component obj4 = CSToLuaInterManager.AddComponent(obj3, type2);
-				ToLua.Push(L, obj4);
+				UnityEngine.GameObject obj = (UnityEngine.GameObject)ToLua.CheckObject(L, 1, typeof(UnityEngine.GameObject));
+				string type = ToLua.ToString(L, 2);
+				UnityEngine.Component o = CSToLuaInterManager.AddComponent(obj, type);
+				ToLua.Push(L, o);
 				return 1;
 			}
 			return LuaDLL.luaL_throw(L, "invalid arguments to method: Soldevio.Core.CSToLuaInterManager.AddComponent");
@@ -478,22 +478,22 @@ public class Soldevio_Core_CSToLuaInterManagerWrap
 	{
 		try
 		{
-			int num = LuaDLL.lua_gettop(L);
+			int count = LuaDLL.lua_gettop(L);
 			// Dispatch follows AddComponent: Type first, then string, decided by position 2 alone.
-			if (num == 2 && TypeChecker.CheckTypes<Type>(L, 2))
+			if (count == 2 && TypeChecker.CheckTypes<Type>(L, 2))
 			{
 				UnityEngine.GameObject obj = (UnityEngine.GameObject)ToLua.CheckObject(L, 1, typeof(UnityEngine.GameObject));
 				Type type = (Type)ToLua.ToObject(L, 2);
-				UnityEngine.Component obj2 = CSToLuaInterManager.GetComponent(obj, type);
-				ToLua.Push(L, obj2);
+				UnityEngine.Component o = CSToLuaInterManager.GetComponent(obj, type);
+				ToLua.Push(L, o);
 				return 1;
 			}
-			if (num == 2 && TypeChecker.CheckTypes<string>(L, 2))
+			if (count == 2 && TypeChecker.CheckTypes<string>(L, 2))
 			{
-				UnityEngine.GameObject obj3 = (UnityEngine.GameObject)ToLua.CheckObject(L, 1, typeof(UnityEngine.GameObject));
-				string type2 = ToLua.ToString(L, 2);
-				UnityEngine.Component obj4 = CSToLuaInterManager.GetComponent(obj3, type2);
-				ToLua.Push(L, obj4);
+				UnityEngine.GameObject obj = (UnityEngine.GameObject)ToLua.CheckObject(L, 1, typeof(UnityEngine.GameObject));
+				string type = ToLua.ToString(L, 2);
+				UnityEngine.Component o = CSToLuaInterManager.GetComponent(obj, type);
+				ToLua.Push(L, o);
 				return 1;
 			}
 			return LuaDLL.luaL_throw(L, "invalid arguments to method: Soldevio.Core.CSToLuaInterManager.GetComponent");
@@ -509,22 +509,22 @@ public class Soldevio_Core_CSToLuaInterManagerWrap
 	{
 		try
 		{
-			int num = LuaDLL.lua_gettop(L);
+			int count = LuaDLL.lua_gettop(L);
 			// Same dispatch as GetComponent, on the Type or string in position 2.
-			if (num == 2 && TypeChecker.CheckTypes<Type>(L, 2))
+			if (count == 2 && TypeChecker.CheckTypes<Type>(L, 2))
 			{
 				UnityEngine.GameObject obj = (UnityEngine.GameObject)ToLua.CheckObject(L, 1, typeof(UnityEngine.GameObject));
 				Type type = (Type)ToLua.ToObject(L, 2);
-				UnityEngine.Component obj2 = CSToLuaInterManager.TryGetComponent(obj, type);
-				ToLua.Push(L, obj2);
+				UnityEngine.Component o = CSToLuaInterManager.TryGetComponent(obj, type);
+				ToLua.Push(L, o);
 				return 1;
 			}
-			if (num == 2 && TypeChecker.CheckTypes<string>(L, 2))
+			if (count == 2 && TypeChecker.CheckTypes<string>(L, 2))
 			{
-				UnityEngine.GameObject obj3 = (UnityEngine.GameObject)ToLua.CheckObject(L, 1, typeof(UnityEngine.GameObject));
-				string type2 = ToLua.ToString(L, 2);
-				UnityEngine.Component obj4 = CSToLuaInterManager.TryGetComponent(obj3, type2);
-				ToLua.Push(L, obj4);
+				UnityEngine.GameObject obj = (UnityEngine.GameObject)ToLua.CheckObject(L, 1, typeof(UnityEngine.GameObject));
+				string type = ToLua.ToString(L, 2);
+				UnityEngine.Component o = CSToLuaInterManager.TryGetComponent(obj, type);
+				ToLua.Push(L, o);
 				return 1;
 			}
 			return LuaDLL.luaL_throw(L, "invalid arguments to method: Soldevio.Core.CSToLuaInterManager.TryGetComponent");
@@ -540,25 +540,25 @@ public class Soldevio_Core_CSToLuaInterManagerWrap
 	{
 		try
 		{
-			int num = LuaDLL.lua_gettop(L);
+			int count = LuaDLL.lua_gettop(L);
 			// Here the type sits in position 3 and decides the overload. The path in position 2
 			// must be a string in both forms.
-			if (num == 3 && TypeChecker.CheckTypes<Type>(L, 3))
+			if (count == 3 && TypeChecker.CheckTypes<Type>(L, 3))
 			{
 				UnityEngine.GameObject obj = (UnityEngine.GameObject)ToLua.CheckObject(L, 1, typeof(UnityEngine.GameObject));
 				string indexPath = ToLua.CheckString(L, 2);
 				Type type = (Type)ToLua.ToObject(L, 3);
-				UnityEngine.Component obj2 = CSToLuaInterManager.GetChildComponent(obj, indexPath, type);
-				ToLua.Push(L, obj2);
+				UnityEngine.Component o = CSToLuaInterManager.GetChildComponent(obj, indexPath, type);
+				ToLua.Push(L, o);
 				return 1;
 			}
-			if (num == 3 && TypeChecker.CheckTypes<string>(L, 3))
+			if (count == 3 && TypeChecker.CheckTypes<string>(L, 3))
 			{
-				UnityEngine.GameObject obj3 = (UnityEngine.GameObject)ToLua.CheckObject(L, 1, typeof(UnityEngine.GameObject));
-				string indexPath2 = ToLua.CheckString(L, 2);
-				string type2 = ToLua.ToString(L, 3);
-				UnityEngine.Component obj4 = CSToLuaInterManager.GetChildComponent(obj3, indexPath2, type2);
-				ToLua.Push(L, obj4);
+				UnityEngine.GameObject obj = (UnityEngine.GameObject)ToLua.CheckObject(L, 1, typeof(UnityEngine.GameObject));
+				string indexPath = ToLua.CheckString(L, 2);
+				string type = ToLua.ToString(L, 3);
+				UnityEngine.Component o = CSToLuaInterManager.GetChildComponent(obj, indexPath, type);
+				ToLua.Push(L, o);
 				return 1;
 			}
 			return LuaDLL.luaL_throw(L, "invalid arguments to method: Soldevio.Core.CSToLuaInterManager.GetChildComponent");

@@ -93,9 +93,9 @@ namespace Soldevio.Core
             NxUICommonTools.SetEventDel(list, call, onlyCallable);
         }
 
-        public static void SetGameObjectParent(GameObject f, GameObject parent, bool worldPositionStays)
+        public static void SetGameObjectParent(GameObject go, GameObject parent, bool worldPositionStays)
         {
-            f.transform.SetParent(parent == null ? null : parent.transform, worldPositionStays);
+            go.transform.SetParent(parent == null ? null : parent.transform, worldPositionStays);
         }
 
         public static void SetGameObjectLayer(GameObject obj, int layer)
