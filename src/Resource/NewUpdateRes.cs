@@ -103,8 +103,8 @@ namespace Resource
         /// location is a bit set: value 4 marks a zip and 8 marks a Lua file, so location 12
         /// reports both.
         /// </summary>
-        public bool isZip{ get { return 0 != (this.location & 4); } }
-        public bool isLua { get { return 0 != (this.location & 8); } set { } }
+        public bool isZip{ get { return 0 != (this.location & UpdateFileTag.IsZip); } }
+        public bool isLua { get { return 0 != (this.location & UpdateFileTag.IsLua); } set { } }
         /// <summary>
         /// Only an md5 of exactly "0" counts as not downloaded; a null md5 still reads as true.
         /// </summary>

@@ -226,7 +226,7 @@ namespace Resource
 
                     hasNewRes = true;
                     loader.Unload();
-                    fileInfo.location = fileInfo.location | 1;
+                    fileInfo.location = fileInfo.location | UpdateFileTag.InLocalPath;
                     m_dicResVesData.Add(fileInfo.name, fileInfo);
                     Debug.Log("res load:" + fileInfo.name);
                 }
@@ -253,7 +253,7 @@ namespace Resource
         protected IEnumerator DeComposeResource()
         {
             ABWwwLoader streamVesLoader = new ABWwwLoader(versionFileName, false, true);
-            yield return base.StartCoroutine(streamVesLoader.LoadAsync(null, 0));
+            yield return base.StartCoroutine(streamVesLoader.LoadAsync(null, AssetBundleLoader.LoadType.Stream));
             string strLocalVersion = streamVesLoader.text.Replace("\r\n", string.Empty).Replace("\n", string.Empty);
 			UpdateParmsData.strStreamVes = strLocalVersion;
             streamVesLoader.Unload();
@@ -272,7 +272,7 @@ namespace Resource
                 yield return waitFor;
 
                 ABFileLoader streamLuaLoader = new ABFileLoader(luaFileName, true);
-                yield return base.StartCoroutine(streamLuaLoader.LoadAsync(null, 0));
+                yield return base.StartCoroutine(streamLuaLoader.LoadAsync(null, AssetBundleLoader.LoadType.Stream));
                 TextAsset[] luaAsset = streamLuaLoader.LoadAllAssets<TextAsset>();
                 m_updateStateMVo.m_totalUncompressSize = luaAsset.Length;
 
@@ -286,7 +286,7 @@ namespace Resource
                 Debug.Log("copy lua:" + (Time.realtimeSinceStartup - fltTime));
 
                 ABWwwLoader streamMd5Loader = new ABWwwLoader(assetListFileName, false, true);
-                yield return base.StartCoroutine(streamMd5Loader.LoadAsync(null, 0));
+                yield return base.StartCoroutine(streamMd5Loader.LoadAsync(null, AssetBundleLoader.LoadType.Stream));
 
                 WaitForFileWrite writeWait = new WaitForFileWrite(ResourcePath.GetDecompressFilePath(versionFileName), strLocalVersion);
                 yield return writeWait;
@@ -303,7 +303,7 @@ namespace Resource
             {
                 float t1 = Time.realtimeSinceStartup;
                 ABWwwLoader cacheMd5Loader = new ABWwwLoader(assetListFileName, false, true);
-                yield return base.StartCoroutine(cacheMd5Loader.LoadAsync(null, 1));
+                yield return base.StartCoroutine(cacheMd5Loader.LoadAsync(null, AssetBundleLoader.LoadType.Cache));
 
                 WaitForSerialze<UpdateFileInfoDic> waitforSerial = new WaitForSerialze<UpdateFileInfoDic>(cacheMd5Loader.bytes);
                 yield return waitforSerial;
@@ -312,7 +312,7 @@ namespace Resource
                 cacheMd5Loader = null;
 
                 ABWwwLoader cacheResLoader = new ABWwwLoader(versionFileName, false, true);
-                yield return base.StartCoroutine(cacheResLoader.LoadAsync(null, 1));
+                yield return base.StartCoroutine(cacheResLoader.LoadAsync(null, AssetBundleLoader.LoadType.Cache));
                 string strCacheVersion = cacheResLoader.text;
 
                 if (Time.realtimeSinceStartup - t1 > 2)
@@ -339,7 +339,7 @@ namespace Resource
                     bool hasResChange = false;
                     foreach (KeyValuePair<string, UpdateFileInfo> kv in dataCacheFile.dicResInfo)
                     {
-                        if ((kv.Value.location & 1) == 1 && !ResourcePath.ExitsLocalFile(kv.Value.name))
+                        if ((kv.Value.location & UpdateFileTag.InLocalPath) == UpdateFileTag.InLocalPath && !ResourcePath.ExitsLocalFile(kv.Value.name))
                         {
                             hasResChange = true;
                             kv.Value.md5 = "0";
@@ -380,7 +380,7 @@ namespace Resource
                     cacheResLoader.Unload();
                     float t3 = Time.realtimeSinceStartup;
                     ABWwwLoader streamMd5Loader = new ABWwwLoader(assetListFileName, false, true);
-                    yield return base.StartCoroutine(streamMd5Loader.LoadAsync(null, 0));
+                    yield return base.StartCoroutine(streamMd5Loader.LoadAsync(null, AssetBundleLoader.LoadType.Stream));
 
                     WaitForFileWrite writeWait = new WaitForFileWrite(ResourcePath.GetDecompressFilePath(versionFileName), strLocalVersion);
                     yield return writeWait;
@@ -405,7 +405,7 @@ namespace Resource
         {
             float t1 = Time.realtimeSinceStartup;
             ABWwwLoader cacheResLoader = new ABWwwLoader(versionFileName, false, true);
-            yield return base.StartCoroutine(cacheResLoader.LoadAsync(null, 1));
+            yield return base.StartCoroutine(cacheResLoader.LoadAsync(null, AssetBundleLoader.LoadType.Cache));
             string strLocalVersion = cacheResLoader.text;
             cacheResLoader.Unload();
             cacheResLoader = null;
@@ -467,7 +467,7 @@ namespace Resource
         protected IEnumerator InitAssetMd5Info()
         {
             ABWwwLoader cacheMd5Loader = new ABWwwLoader(assetListFileName, false, true);
-            yield return base.StartCoroutine(cacheMd5Loader.LoadAsync(null, 1));
+            yield return base.StartCoroutine(cacheMd5Loader.LoadAsync(null, AssetBundleLoader.LoadType.Cache));
             byte[] objTxtLocal = cacheMd5Loader.bytes;
             cacheMd5Loader.Unload();
             cacheMd5Loader = null;
@@ -531,7 +531,7 @@ namespace Resource
         {
             m_updateStateMVo.m_updateState = UpdateState.CheckUpdate;
             ABWwwLoader cacheMd5Loader = new ABWwwLoader(assetListFileName, false, true);
-            yield return base.StartCoroutine(cacheMd5Loader.LoadAsync(null, 1));
+            yield return base.StartCoroutine(cacheMd5Loader.LoadAsync(null, AssetBundleLoader.LoadType.Cache));
             byte[] byteMd5Local = cacheMd5Loader.bytes;
 
             if (null == byteMd5Local)
@@ -709,12 +709,12 @@ namespace Resource
         {
             if (m_dicResVesData.ContainsKey(abName))
             {
-                return m_dicResVesData[abName].location & 1;
+                return m_dicResVesData[abName].location & UpdateFileTag.InLocalPath;
             }else if(ResourcePath.ExitsLocalFile(abName))
             {
-                return 1;
+                return AssetBundleLoader.LoadType.Cache;
             }
-            return 0;
+            return AssetBundleLoader.LoadType.Stream;
         }
 
         /// <summary>

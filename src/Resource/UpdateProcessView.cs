@@ -104,8 +104,8 @@ namespace Resource
 	                    m_updateTipsLabel.text = "正在鏈接服務器...";
                     break;
 	                case UpdateState.Uncompress:
-	                    m_updateTipsLabel.text = string.Format(string.Format("正在解壓資源({0}%)", 
-                            (m_updateStateMvo.m_currentUncompressSize * 100) / m_updateStateMvo.m_totalUncompressSize));
+	                    m_updateTipsLabel.text = string.Format("正在解壓資源({0}%)", 
+                            (m_updateStateMvo.m_currentUncompressSize * 100) / m_updateStateMvo.m_totalUncompressSize);
 	                    if (m_spProcess.gameObject.activeSelf)
 	                    {
 	                        m_spProcess.gameObject.SetActive(false);
@@ -185,7 +185,7 @@ namespace Resource
 	    /// </summary>
 		void OnClickDown()
 		{
-			if (AppConfig.updateAppType == 2)
+			if (AppConfig.updateAppType == AppConfig.UpdateAppType.DownApp)
 			{
                 m_updateStateMvo.m_updateState = UpdateState.DownAppUpdating;
 				string url = ResourcePath.GetLoadAppUrl();
