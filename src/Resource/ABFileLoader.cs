@@ -7,9 +7,9 @@ namespace Resource
 {
     public class ABFileLoader : AssetBundleLoader
     {
-        public ABFileLoader(string path, bool bAutoToLows = true)
+        public ABFileLoader(string path, bool bAutoLower = true)
         {
-            if (bAutoToLows)
+            if (bAutoLower)
             {
                 this.strBundleName = path.ToLower();
             }

@@ -142,7 +142,7 @@ namespace Resource
                     {
                         fs.Write(nbytes, 0, nReadSize);
                         fileLength += nReadSize;
-                        progress = (float)fileLength / (float)totalLength;
+                        progress = (float)fileLength / totalLength;
                     }
                     else
                     {

@@ -73,11 +73,10 @@ public static class UpdateUtils
 	/// <summary>
 	/// MD5的字符串形式。
 	/// </summary>
-	/// <param name="str1"></param>
+	/// <param name="str"></param>
 	/// <returns></returns>
-	public static string GetMD5(string str1)
+	public static string GetMD5(string str)
 	{
-		string str = str1;
 		var md5 = System.Security.Cryptography.MD5.Create();
 		byte[] bytes = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(str));
 		StringBuilder sb = new StringBuilder();

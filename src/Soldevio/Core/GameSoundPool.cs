@@ -108,17 +108,17 @@ namespace Soldevio.Core
             ResourceManager.Instance.Unload(resUrl, true, false);
         }
 
-        private SoundResItem InstantiateModel(AudioClip clip, string parms, bool isDonDestroy = true)
+        private SoundResItem InstantiateModel(AudioClip clip, string soundUrl, bool isDonDestroy = true)
         {
             if (clip == null)
             {
                 // Logs whether the file exists and where the resource resolves, to tell a missing
                 // file from a bad path.
-                Debug.LogError("Not Find Sound ===" + parms + " Exists:" + System.IO.File.Exists(Resource.ResourcePath.GetDecompressFilePath(string.Format("Sound/{0}", parms).ToLower())) + ", location:" + Resource.UpdateManager.Instance.GetResLocation(string.Format("Sound/{0}", parms).ToLower()));
+                Debug.LogError("Not Find Sound ===" + soundUrl + " Exists:" + System.IO.File.Exists(Resource.ResourcePath.GetDecompressFilePath(string.Format("Sound/{0}", soundUrl).ToLower())) + ", location:" + Resource.UpdateManager.Instance.GetResLocation(string.Format("Sound/{0}", soundUrl).ToLower()));
                 return null;
             }
 
-            return new SoundResItem(parms)
+            return new SoundResItem(soundUrl)
             {
                 audioSource =
                 {

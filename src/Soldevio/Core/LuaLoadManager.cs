@@ -16,7 +16,7 @@ namespace Soldevio.Core
         {
             get
             {
-                return m_intStance;
+                return m_instance;
             }
         }
 
@@ -27,7 +27,7 @@ namespace Soldevio.Core
         /// <summary>
         /// 静态实例
         /// </summary>
-        private static LuaLoadManager m_intStance = null;
+        private static LuaLoadManager m_instance = null;
 
         /// <summary>
         /// lua状态
@@ -66,7 +66,7 @@ namespace Soldevio.Core
                     GameObject go = GameObject.Find("LuaManager");
                     // Assumes a GameObject named "LuaManager" already exists in the scene;
                     // GameObject.Find returns null otherwise and AddComponent would throw.
-                    m_intStance = go.AddComponent<LuaLoadManager>();
+                    m_instance = go.AddComponent<LuaLoadManager>();
                 }
             );
 
@@ -77,17 +77,17 @@ namespace Soldevio.Core
         /// </summary>
         public static void Destroy()
         {
-            if (null != m_intStance)
+            if (null != m_instance)
             {
                 // The quit hook runs before Close, because Close disposes the Lua state that the
                 // hook needs.
-                m_intStance.CallFunction("MainOnApplicationQuit");
-                m_intStance.Close();
+                m_instance.CallFunction("MainOnApplicationQuit");
+                m_instance.Close();
 
                 // This destroys only the component; the "LuaManager" GameObject stays in the
                 // scene.
-                UnityEngine.Object.Destroy(m_intStance);
-                m_intStance = null;
+                UnityEngine.Object.Destroy(m_instance);
+                m_instance = null;
             }
         }
 

@@ -24,7 +24,7 @@ namespace Soldevio.Core
             {
                 if (m_instance == null)
                 {
-                    m_instance = (T)Activator.CreateInstance(typeof(T));
+                    m_instance = new T();
                 }
                 return m_instance;
             }

@@ -161,7 +161,7 @@ namespace Soldevio.Core
             }
             else
             {
-                Singleton<GameSoundPool>.Instance.DestroySound(this);
+                GameSoundPool.Instance.DestroySound(this);
             }
         }
         /// <summary>
