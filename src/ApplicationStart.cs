@@ -60,7 +60,7 @@ public class ApplicationStart : MonoBehaviour
     {
 
         ResourceManager.isDebug = isDebugLoad;
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
         {
             Screen.fullScreen = true;

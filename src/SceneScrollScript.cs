@@ -53,7 +53,7 @@ public class SceneScrollScript : MonoBehaviour
     int m_intSampleCount = 10;
     Queue<Vector3> m_smaples = new Queue<Vector3>();
     int m_fingerId = -1;
-    int m_intLastPosState = 0;
+    int m_intLastPosState = PosMidle;
     float m_deltaTick = 0f;
     bool m_forcedMoved = false;
     UIRoot mRoot;
@@ -378,7 +378,7 @@ public class SceneScrollScript : MonoBehaviour
     void OnPositionChange()
     {
         Vector3 curPos=position;
-        int intPosState=0;
+        int intPosState=PosMidle;
 
         if(Movement.Horizontal==moveMent)
         {
